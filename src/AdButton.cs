@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.PostProcessing;
 using UnityEngine.Events;
 
 /// <summary>

@@ -56,7 +56,7 @@ public class CharacterStats
     public bool AddDeath()
     {
         // Deaths are not counted once this achievement is complete.
-        if( AchievementManager.GetAchievement( "ach_score_aero_1" ).AchievementState != AchievementStates.Complete )
+        if( AchievementManager.GetAchievement( "ach_score_aero_1" ).AchievementState != AchievementState.Achieved )
         {
             numberOfDeaths++;
         }

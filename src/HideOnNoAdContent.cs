@@ -7,7 +7,7 @@ public class HideOnNoAdContent : MonoBehaviour
 	/// Only the scope comes from this field. Whether a rewarded ad can be watched is checked for
 	/// every type.
 	/// </summary>
-	public Analytics.AdType type = Analytics.AdType.Reward;
+	public Analytics.AdType type = Analytics.AdType.DefaultVideo;
 	string scope;
 
 	void Awake()

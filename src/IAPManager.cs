@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
-using UnityEngine.Analytics;
 using System.Collections.Generic;
 
 public class IAPManager : MonoBehaviour, IStoreListener
@@ -189,16 +188,16 @@ public class IAPManager : MonoBehaviour, IStoreListener
 				switch (product.definition.id) 
 				{
 				case kProductCurrencyPack1:
-					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack1Coins), showNotification:false);
+					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack1Coins));
 					break ;
 				case kProductCurrencyPack2:
-					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack2Coins), showNotification:false);
+					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack2Coins));
 					break ;
 				case kProductCurrencyPack3:
-					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack3Coins), showNotification:false);
+					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack3Coins));
 					break ;
 				case kProductCurrencyPack4:
-					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack4Coins), showNotification:false);
+					Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, Config.GetInt(Config.kIapCurrencyPack4Coins));
 					break ;
 				}
 			}
@@ -280,7 +279,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
 			return false;
 		}
 
-		Analytics.LogGooglePlayPurchase(product, value:1, inAppPurchaseData:data.inAppPurchaseData, inAppDataSignature:data.inAppDataSignature, signingKey:null);
+		Analytics.LogGooglePlayPurchase(product, quantity:1, inAppPurchaseData:data.inAppPurchaseData, inAppDataSignature:data.inAppDataSignature);
 
 		return true;
 	}

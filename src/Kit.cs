@@ -91,10 +91,10 @@ public class Kit : MonoBehaviour
                     obstacle.SetParams(obstacleLocators[i].windObstacleData);
                     break;
                 case ObstacleType.Aeroplane_FastPlane:
-                    obstacle.SetParams(obstacleLocators[i].fastPlaneData);
+                    obstacle.SetParams(obstacleLocators[i].curveData);
                     break;
                 case ObstacleType.Aeroplane_BomberBird:
-                    obstacle.SetParams(obstacleLocators[i].bombData);
+                    obstacle.SetParams(obstacleLocators[i].curveData);
                     break;
 				case ObstacleType.Aeroplane_Turbine:
 					obstacle.SetParams(obstacleLocators[i].turbineData);

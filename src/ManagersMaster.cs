@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Scene singleton that owns the managers, maps cameras and starts every subsystem in a fixed

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PixelGears.Pinch;
 
 /// <summary>
 /// One map area. It owns its map items, their save data, its lock state, and how far its art shows

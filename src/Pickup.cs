@@ -82,7 +82,7 @@ public class Pickup : MonoBehaviour
             {
                 case MiniGameType.PyramidRun:
                     PyramidRunMiniGame pyramidGame = ManagersMaster.MinigameManager.CurrentMiniGame as PyramidRunMiniGame;
-                    if (pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.WaitingToStart || pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stopped || pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stumbling || pyramidGame.state != MiniGameStates.InPlay)
+                    if (pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stopped || pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stopped || pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stumbling || pyramidGame.state != MiniGameStates.InPlay)
                     {
                         return;
                     }
@@ -98,7 +98,7 @@ public class Pickup : MonoBehaviour
                     break;
                 case MiniGameType.AeroplaneCruise:
                     AeroplaneCruiseManager aeroplaneCruiseManager = ManagersMaster.MinigameManager.CurrentMiniGame as AeroplaneCruiseManager;
-                    if (aeroplaneCruiseManager.state != MiniGameStates.InPlay || aeroplaneCruiseManager.GetCurrentState() == AeroplaneCruiseManager.AeroplaneCruisePlayerState.WaitingToStart || aeroplaneCruiseManager.GetCurrentState() == AeroplaneCruiseManager.AeroplaneCruisePlayerState.Dying)
+                    if (aeroplaneCruiseManager.state != MiniGameStates.InPlay || aeroplaneCruiseManager.GetCurrentState() == AeroplaneCruiseManager.AeroplaneCruisePlayerState.Idle || aeroplaneCruiseManager.GetCurrentState() == AeroplaneCruiseManager.AeroplaneCruisePlayerState.Dying)
                     {
                         return;
                     }

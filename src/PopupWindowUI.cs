@@ -152,16 +152,16 @@ public class PopupWindowUI : PopupMessageBase
 
     protected override void Show()
     {
-        FTUELinker.UIMaster.PanelManager.EnableScreen(PanelID.Popups);
+        ManagersMaster.UIMaster.PanelManager.EnableScreen(PanelID.Popups);
     }
 
     protected override void Hide()
     {
-        FTUELinker.UIMaster.PanelManager.DisableScreen(PanelID.Popups);
+        ManagersMaster.UIMaster.PanelManager.DisableScreen(PanelID.Popups);
     }
 
     protected override bool IsShowing()
     {
-        return FTUELinker.UIMaster.PanelManager.IsScreenEnabled(PanelID.Popups);
+        return ManagersMaster.UIMaster.PanelManager.IsScreenEnabled(PanelID.Popups);
     }
 }

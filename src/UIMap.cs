@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Upsight;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Map screen UI that shows the selected building's info panel or the main HUD, and runs repair,

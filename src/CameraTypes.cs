@@ -1,0 +1,9 @@
+public enum CameraTypes
+{
+	Map,
+	UI,
+	PyramidMiniGame,
+	SpaceDriftMiniGame,
+	AeroplaneCruiseMiniGame,
+	SkiAdventureMiniGame
+}

@@ -1,0 +1,7 @@
+public enum MiniGameStates
+{
+	NotStarted,
+	InPlay,
+	Paused,
+	EOR
+}

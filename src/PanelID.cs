@@ -1,0 +1,19 @@
+public enum PanelID
+{
+	Splash,
+	Map,
+	Store,
+	Travel,
+	TravelTransition,
+	Hospital,
+	FreeCharacters,
+	HUD_MiniGame,
+	EOR,
+	Unlock,
+	AchiUnlocked,
+	Tutorials,
+	Popups,
+	Syncing,
+	BlockInput,
+	FTUE
+}

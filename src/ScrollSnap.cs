@@ -1,0 +1,77 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Snaps a horizontal ScrollRect to whole steps once it is let go, and reports the index that is
+/// centred whenever it changes.
+/// </summary>
+public class ScrollSnap : MonoBehaviour
+{
+	public ScrollRect rect;
+
+	/// <summary>
+	/// Steps per second at which a released scroll settles.
+	/// </summary>
+	[SerializeField] private float snapSpeed = 4f;
+
+	private float step;
+	private int maxIndex;
+	private int currentIndex = -1;
+	private Action<int> onIndexChanged;
+
+	public void Init(float _contentWidth, float _step, int _maxIndex, Action<int> _onIndexChanged)
+	{
+		step = _step;
+		maxIndex = _maxIndex;
+		onIndexChanged = _onIndexChanged;
+		currentIndex = -1;
+
+		RectTransform content = rect.content;
+		content.sizeDelta = new Vector2(_contentWidth, content.sizeDelta.y);
+	}
+
+	/// <summary>
+	/// Jumps straight to the index and reports it, even when it is the current one.
+	/// </summary>
+	public void SetScrollPos(int _index)
+	{
+		int index = Mathf.Clamp(_index, 0, Mathf.Max(0, maxIndex));
+
+		rect.velocity = Vector2.zero;
+		SetContentX(-index * step);
+
+		currentIndex = index;
+		onIndexChanged(index);
+	}
+
+	private void Update()
+	{
+		if (step <= 0f || onIndexChanged == null)
+		{
+			return;
+		}
+
+		float x = rect.content.anchoredPosition.x;
+		int index = Mathf.Clamp(Mathf.RoundToInt(-x / step), 0, Mathf.Max(0, maxIndex));
+
+		if (!InputUtil.IsMouseDown())
+		{
+			rect.velocity = Vector2.zero;
+			SetContentX(Mathf.MoveTowards(x, -index * step, snapSpeed * step * Time.unscaledDeltaTime));
+		}
+
+		if (index != currentIndex)
+		{
+			currentIndex = index;
+			onIndexChanged(index);
+		}
+	}
+
+	private void SetContentX(float _x)
+	{
+		Vector2 position = rect.content.anchoredPosition;
+		position.x = _x;
+		rect.content.anchoredPosition = position;
+	}
+}
