@@ -5,8 +5,9 @@ using UnityEngine;
 /// Runs the tutorial. Its UI_FTUEScreen children are the screens, keyed by object name, and are
 /// shown one at a time on the FTUE panel. A chapter runs from a bookmarkStart screen along
 /// screenToShowOnComplete until a bookmarkEnd screen, the last screen, or the start of another
-/// chapter; it is named by its first screen's key without "_Start". Which screens were shown and
-/// which chapters are complete is kept in the save.
+/// chapter; it is named by its first screen's key without "_Start". A screen counts as shown once
+/// it is completed (UIMap grants the starting tokens while the welcome screen is up). Which screens
+/// were shown and which chapters are complete is kept in the save.
 /// </summary>
 public class FTUEManager : MonoBehaviour
 {
@@ -153,7 +154,7 @@ public class FTUEManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the screen unless it has been shown before or another screen is up.
+	/// Shows the screen unless it was shown (completed) before or another screen is up.
 	/// </summary>
 	public void ShowScreenIfNecessary(string _screenKey)
 	{
@@ -198,7 +199,8 @@ public class FTUEManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Completes the screen that is up, if any, and shows its next screen or closes the tutorial.
+	/// Completes the screen that is up, if any: it now counts as shown. Then shows its next screen
+	/// or closes the tutorial.
 	/// </summary>
 	public void CompleteFTUEScreenIfNecessary()
 	{
@@ -211,6 +213,7 @@ public class FTUEManager : MonoBehaviour
 		UI_FTUEScreen next = done.screenToShowOnComplete;
 		string chapter = chapterOfScreen[done];
 
+		SaveHandler.SetBool(kShownPrefix + done.screenKey, true);
 		if (done.bookmarkEnd || next == null || chapterOfScreen[next] != chapter)
 		{
 			CompleteChapter(chapter);
@@ -220,14 +223,14 @@ public class FTUEManager : MonoBehaviour
 			SaveHandler.SetBool(kFTUECompleted, true);
 		}
 
+		current = null;
+		done.gameObject.SetActive(false);
 		if (next != null)
 		{
 			ShowScreen(next);
 		}
 		else
 		{
-			current = null;
-			done.gameObject.SetActive(false);
 			ManagersMaster.UIMaster.PanelManager.DisableScreen(PanelID.FTUE);
 		}
 	}
@@ -300,18 +303,12 @@ public class FTUEManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The screen is marked shown and made current before it is activated, so that its OnEnable
-	/// already finds it so.
+	/// The screen is made current before it is activated, so that the highlight and arrow its
+	/// OnEnable asks for are spawned under it.
 	/// </summary>
 	private void ShowScreen(UI_FTUEScreen _screen)
 	{
-		if (current != null && current != _screen)
-		{
-			current.gameObject.SetActive(false);
-		}
 		current = _screen;
-		SaveHandler.SetBool(kShownPrefix + _screen.screenKey, true);
-
 		if (chapterStarts.Contains(_screen))
 		{
 			Analytics.LogEvent(string.Format(Analytics.kEvFTUEChapterBegin, chapterOfScreen[_screen]));

@@ -347,7 +347,7 @@ public abstract class MiniGame : MonoBehaviour
 	private void AddGameplayPerk(PerkTypes _type, float _amount)
 	{
 		// Extra lives are read from the character directly, never from added perks.
-		if (_type == PerkTypes.Invalid || _type == PerkTypes.ExtraLives)
+		if (_type == PerkTypes.ExtraLives)
 		{
 			return;
 		}

@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Snaps a horizontal ScrollRect to whole steps once it is let go, and reports the index that is
-/// centred whenever it changes.
+/// Drags the content of a horizontal ScrollRect with a press that starts on it, snaps it to whole
+/// steps once let go, and reports the index that is centred whenever it changes.
 /// </summary>
 public class ScrollSnap : MonoBehaviour
 {
@@ -19,6 +19,8 @@ public class ScrollSnap : MonoBehaviour
 	private int maxIndex;
 	private int currentIndex = -1;
 	private Action<int> onIndexChanged;
+	private bool dragging;
+	private float lastPointerX;
 
 	public void Init(float _contentWidth, float _step, int _maxIndex, Action<int> _onIndexChanged)
 	{
@@ -38,6 +40,7 @@ public class ScrollSnap : MonoBehaviour
 	{
 		int index = Mathf.Clamp(_index, 0, Mathf.Max(0, maxIndex));
 
+		dragging = false;
 		rect.velocity = Vector2.zero;
 		SetContentX(-index * step);
 
@@ -52,12 +55,13 @@ public class ScrollSnap : MonoBehaviour
 			return;
 		}
 
+		UpdateDrag();
+
 		float x = rect.content.anchoredPosition.x;
 		int index = Mathf.Clamp(Mathf.RoundToInt(-x / step), 0, Mathf.Max(0, maxIndex));
 
-		if (!InputUtil.IsMouseDown())
+		if (!dragging)
 		{
-			rect.velocity = Vector2.zero;
 			SetContentX(Mathf.MoveTowards(x, -index * step, snapSpeed * step * Time.unscaledDeltaTime));
 		}
 
@@ -66,6 +70,39 @@ public class ScrollSnap : MonoBehaviour
 			currentIndex = index;
 			onIndexChanged(index);
 		}
+	}
+
+	private void UpdateDrag()
+	{
+		float pointerX = InputUtil.MousePosition().x;
+
+		if (InputUtil.MousePressed())
+		{
+			dragging = rect.enabled && IsOverRect(InputUtil.MousePosition());
+		}
+		else if (!InputUtil.IsMouseDown())
+		{
+			dragging = false;
+		}
+
+		if (dragging)
+		{
+			float scale = rect.content.lossyScale.x;
+			rect.velocity = Vector2.zero;
+			SetContentX(rect.content.anchoredPosition.x + (pointerX - lastPointerX) / (scale != 0f ? scale : 1f));
+		}
+
+		lastPointerX = pointerX;
+	}
+
+	private bool IsOverRect(Vector2 _screenPos)
+	{
+		RectTransform area = rect.transform as RectTransform;
+		Rect local = area.rect;
+		Vector3 scale = area.lossyScale;
+		Vector3 position = area.position;
+
+		return new Rect(position.x + local.x * scale.x, position.y + local.y * scale.y, local.width * scale.x, local.height * scale.y).Contains(_screenPos);
 	}
 
 	private void SetContentX(float _x)

@@ -56,12 +56,6 @@ namespace UnityEngine
         {
         }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
         public Keyframe[] keys
         {
             get { return m_Curve.ToArray(); }
@@ -78,23 +72,6 @@ namespace UnityEngine
 
         public WrapMode preWrapMode { get { return m_PreInfinity; } set { m_PreInfinity = value; } }
         public WrapMode postWrapMode { get { return m_PostInfinity; } set { m_PostInfinity = value; } }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            if (m_Curve.Exists(k => k.time == key.time))
-            {
-                return -1;
-            }
-            int i = m_Curve.FindIndex(k => k.time > key.time);
-            i = i < 0 ? m_Curve.Count : i;
-            m_Curve.Insert(i, key);
-            return i;
-        }
 
         public float Evaluate(float time)
         {

@@ -28,22 +28,6 @@ namespace UnityEngine
             m_Center = min + m_Extents;
         }
 
-        public void Encapsulate(Vector3 point)
-        {
-            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        public void Expand(float amount)
-        {
-            m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-        }
-
         public bool Contains(Vector3 point)
         {
             Vector3 lo = min, hi = max;
@@ -59,11 +43,6 @@ namespace UnityEngine
         public Vector3 ClosestPoint(Vector3 point)
         {
             return Vector3.Min(Vector3.Max(point, min), max);
-        }
-
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
         }
 
         /// <summary>Slab test; distance is 0 when the origin is inside.</summary>
@@ -93,11 +72,6 @@ namespace UnityEngine
             }
             distance = tMin;
             return true;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            return IntersectRay(ray, out float _);
         }
 
         public static bool operator ==(Bounds a, Bounds b) { return a.center == b.center && a.extents == b.extents; }

@@ -63,8 +63,6 @@ namespace UnityEngine
             set { m_Aspect = value; }
         }
 
-        public void ResetAspect() { m_Aspect = 0f; }
-
         /// <summary>Half width and half height of the view at a distance along the view axis.</summary>
         Vector2 HalfSize(float distance)
         {

@@ -62,11 +62,6 @@ namespace UnityEngine
             Accumulate(force, mode, ref acceleration, ref velocityChange);
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(transform.TransformDirection(force), mode);
-        }
-
         /// <summary>Torque acts on the angular velocity as force on the velocity (unit inertia per unit mass).</summary>
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
