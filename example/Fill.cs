@@ -56,7 +56,7 @@ public static class Fill
         }
     }
 
-    /// <summary>Serialized as Unity does: public or [SerializeField], not static, const, readonly or [NonSerialized]; [HideInInspector] ones are the code's.</summary>
+    /// <summary>Serialized as Unity does: public or [SerializeField], not static, const, readonly or [NonSerialized]; [HideInInspector] references are the code's to set.</summary>
     static IEnumerable<FieldInfo> Fields(Type _type)
     {
         for (Type type = _type; type != null && type.Assembly != engine; type = type.BaseType)
@@ -64,7 +64,8 @@ public static class Fill
             foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && (field.Attributes & FieldAttributes.NotSerialized) == 0
-                    && !field.IsDefined(typeof(HideInInspector)) && !typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    && !(field.IsDefined(typeof(HideInInspector)) && typeof(Object).IsAssignableFrom(field.FieldType))
+                    && !typeof(Delegate).IsAssignableFrom(field.FieldType))
                 {
                     yield return field;
                 }

@@ -1,16 +1,133 @@
-// The world of the scene: WorldSpaceMaster with the map manager, the maps, the mini-games and the cameras.
+// The world of the scene: WorldSpaceMaster with the map manager, the maps and their buildings, the map camera rig,
+// and the building art that the map loads by path.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using StandIn;
 using UnityEngine;
 
 public static partial class Scene
 {
+    /// <summary>Each map of the scene with its buildings: id and kind (the building tables name them).</summary>
+    static readonly (MapType map, MiniGameType game, string prefix)[] maps =
+    {
+        (MapType.Dumbville, MiniGameType.AeroplaneCruise, "dv"), (MapType.Snow, MiniGameType.SkiAdventure, "sn"),
+        (MapType.Egypt, MiniGameType.PyramidRun, "eg"), (MapType.Space, MiniGameType.SpaceDrift, "sp"),
+    };
+
+    /// <summary>Buildings are laid on the ground in rows, this far apart.</summary>
+    const float buildingSpacing = 20f;
+
     static WorldSpaceMaster BuildWorld(Transform _parent)
     {
         WorldSpaceMaster world = Child<WorldSpaceMaster>(_parent, "WorldSpaceMaster");
-        world.minigames = new MiniGame[0];
+
+        MapManager mapManager = Child<MapManager>(world.transform, "MapManager");
+        Set(world, "mapManager", mapManager);
+        Transform mapContainer = new GameObject("Maps").transform;
+        mapContainer.SetParent(world.transform, false);
+        Set(mapManager, "mapContainer", mapContainer);
+        Set(mapManager, "defaultMap", MapType.Dumbville);
+        Set(mapManager, "mapItemLayerMask", (LayerMask)(1 << LayerMask.NameToLayer("MapItem")));
+        Set(mapManager, "mapPrefabs", maps.Select(m => BuildMap(m.map, m.game, m.prefix)).ToArray());
+
+        // The camera rig: PinchZoom moves the rig, tilts the rotation transform with the zoom and zooms the
+        // child camera's field of view; the map camera looks down on the ground from above.
+        PinchZoom pinchZoom = Child<PinchZoom>(world.transform, "PinchZoom");
+        Transform rotation = new GameObject("Rotation").transform;
+        rotation.SetParent(pinchZoom.transform, false);
+        rotation.localRotation = Quaternion.Euler(60f, 0f, 0f);
+        Camera mapCamera = Child<Camera>(rotation, "MapCamera");
+        mapCamera.transform.localPosition = new Vector3(0f, 0f, -120f);
+        mapCamera.fieldOfView = 30f;
+        Camera selectCamera = Child<Camera>(mapCamera.transform, "SelectBuildingCamera");
+        Set(pinchZoom, "childCamera", mapCamera);
+        Set(pinchZoom, "selectedBuildingCamera", selectCamera);
+        Set(pinchZoom, "rotationTransform", rotation);
+        Set(mapManager, "pinchZoom", pinchZoom);
+        Set(mapManager, "selectBuildingCamera", selectCamera.gameObject);
+        Mapper(mapCamera, CameraTypes.Map);
         return world;
+    }
+
+    /// <summary>A CameraMapper beside the camera, as the scene marks each camera with its type.</summary>
+    static void Mapper(Camera _camera, CameraTypes _type)
+    {
+        CameraMapper mapper = _camera.gameObject.AddComponent<CameraMapper>();
+        mapper.cameraType = _type;
+        mapper.cam = _camera;
+    }
+
+    /// <summary>A map prefab: the Map with one building a row of each table that names a building of this map.</summary>
+    static GameObject BuildMap(MapType _type, MiniGameType _game, string _prefix)
+    {
+        GameObject prefab = EngineHost.NewPrefab(_type.ToString());
+        prefab.SetActive(false);
+        Map map = prefab.AddComponent<Map>();
+        map.mapType = _type;
+        map.minigameUnlockedWithMap = _game;
+
+        (string table, Type kind)[] tables =
+        {
+            ("GenericBuildings", null), ("CashGeneratingBuildings", typeof(CashGeneratingMapItem)), ("PerkBuildings", typeof(PerkMapItem)),
+        };
+        int index = 0;
+        foreach ((string table, Type kind) in tables)
+        {
+            foreach (string[] row in Rows("Design/CSV/Buildings/" + table).Where(r => r[0].StartsWith(_prefix + "_")))
+            {
+                Type type = kind ?? (row[0].EndsWith("_station") ? typeof(StationMapItem) : typeof(HospitalMapItem));
+                BuildBuilding(prefab.transform, type, row[0], !string.IsNullOrEmpty(row[12]), index++);
+            }
+        }
+        Fill.All(prefab, "MapItem.characterSpawnLocation", "MapItem.characterContainer");
+        return prefab;
+    }
+
+    static void BuildBuilding(Transform _map, Type _type, string _id, bool _hasCharacter, int _index)
+    {
+        GameObject go = new GameObject(_id);
+        go.transform.SetParent(_map, false);
+        go.transform.localPosition = new Vector3((_index % 3 - 1) * buildingSpacing, 0f, (_index / 3 - 1) * buildingSpacing);
+        go.layer = LayerMask.NameToLayer("MapItem");
+        go.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 10f);
+        MapItem item = (MapItem)go.AddComponent(_type);
+        item.id = _id;
+        if (_hasCharacter)
+        {
+            item.characterSpawnLocation = new GameObject("CharacterSpawnLocation").transform;
+            item.characterSpawnLocation.SetParent(go.transform, false);
+            item.characterContainer = new GameObject("CharacterContainer").transform;
+            item.characterContainer.SetParent(go.transform, false);
+        }
+        foreach (string state in new[] { "_Demolished", "_Built" })
+        {
+            Art("Buildings/" + _id + state);
+        }
+    }
+
+    /// <summary>A blank art prefab at a Resources path, registered once.</summary>
+    static GameObject Art(string _path)
+    {
+        if (Resources.Load<GameObject>(_path) is GameObject existing)
+        {
+            return existing;
+        }
+        GameObject art = EngineHost.NewPrefab(_path.Substring(_path.LastIndexOf('/') + 1));
+        EngineHost.RegisterPrefab(_path, art);
+        return art;
+    }
+
+    /// <summary>The rows of a data table of the game, without its header.</summary>
+    static IEnumerable<string[]> Rows(string _path)
+    {
+        return Resources.Load<TextAsset>(_path).text.Split('\n').Skip(1).Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).Select(l => l.Split(','));
     }
 
     static void BuildPrefabs()
     {
+        Art("Buildings/Scaffolding");
+        BuildCharacters();
     }
 }

@@ -69,8 +69,8 @@ public class Map : MonoBehaviour
 	public void Init()
 	{
 		mapInfo = ManagersMaster.WorldSpaceMaster.MapManager.GetMapInfo (mapType);
-		//get all MapItems
-		mapItems = GetComponentsInChildren<MapItem>();
+		//get all MapItems, also while the map is inactive, as every map but the first starts
+		mapItems = GetComponentsInChildren<MapItem>(true);
 		// init all MapItems
 		for (int i = 0; i < mapItems.Length; i++)
 		{
