@@ -6,7 +6,10 @@ using UnityEngine;
 
 public static partial class Scene
 {
-    /// <summary>Characters/Prefabs/{id}/{prefab}: an Animator, CharacterLocators, a child per locator, and under Cosmetics one child per cosmetic mesh of this character.</summary>
+    /// <summary>
+    /// Characters/Prefabs/{id}/{prefab}: an Animator, CharacterLocators, a body that takes the locked material, a child
+    /// per locator, and under Cosmetics one hidden child per cosmetic mesh of this character.
+    /// </summary>
     static void BuildCharacters()
     {
         string[][] cosmetics = Rows("Design/CSV/CosmeticItems").ToArray();
@@ -15,6 +18,9 @@ public static partial class Scene
             GameObject prefab = EngineHost.NewPrefab(row[1]);
             prefab.AddComponent<Animator>();
             prefab.AddComponent<CharacterLocators>();
+            CharacterMapBodyHandler body = Child<CharacterMapBodyHandler>(prefab.transform, "Body");
+            body.objectRenderer = body.gameObject.AddComponent<MeshRenderer>();
+            Set(body, "lockedMaterial", new Material((Shader)null) { name = "Locked" });
             foreach (NodeLocator locator in Enum.GetValues(typeof(NodeLocator)))
             {
                 GameObject node = new GameObject(locator.ToString());
@@ -24,7 +30,9 @@ public static partial class Scene
                 {
                     foreach (string[] cosmetic in cosmetics.Where(c => c[2] == row[0]))
                     {
-                        new GameObject(cosmetic[1], typeof(MeshRenderer)).transform.SetParent(node.transform, false);
+                        GameObject mesh = new GameObject(cosmetic[1], typeof(MeshRenderer));
+                        mesh.transform.SetParent(node.transform, false);
+                        mesh.SetActive(false);
                     }
                 }
             }

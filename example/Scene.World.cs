@@ -16,8 +16,9 @@ public static partial class Scene
         (MapType.Egypt, MiniGameType.PyramidRun, "eg"), (MapType.Space, MiniGameType.SpaceDrift, "sp"),
     };
 
-    /// <summary>Buildings are laid on the ground in rows, this far apart.</summary>
-    const float buildingSpacing = 20f;
+    /// <summary>Buildings are laid on the map in rows of three, this far apart; the map camera is this far from the map.</summary>
+    const float buildingSpacing = 10f;
+    const float cameraDistance = 100f;
 
     static WorldSpaceMaster BuildWorld(Transform _parent)
     {
@@ -26,25 +27,27 @@ public static partial class Scene
         MapManager mapManager = Child<MapManager>(world.transform, "MapManager");
         Set(world, "mapManager", mapManager);
         Transform mapContainer = new GameObject("Maps").transform;
-        mapContainer.SetParent(world.transform, false);
+        mapContainer.SetParent(mapManager.transform, false);
         Set(mapManager, "mapContainer", mapContainer);
         Set(mapManager, "defaultMap", MapType.Dumbville);
         Set(mapManager, "mapItemLayerMask", (LayerMask)(1 << LayerMask.NameToLayer("MapItem")));
         Set(mapManager, "mapPrefabs", maps.Select(m => BuildMap(m.map, m.game, m.prefix)).ToArray());
 
-        // The camera rig: PinchZoom moves the rig, tilts the rotation transform with the zoom and zooms the
-        // child camera's field of view; the map camera looks down on the ground from above.
+        // The camera rig: the map lies in the rig's x-y plane, as PinchZoom pans along the rig's right and up and snaps
+        // to z 0. PinchZoom moves the rig and zooms the child camera's field of view; the camera looks at the map from
+        // in front, and the pan limits reach a little past what it sees at full zoom-out.
         PinchZoom pinchZoom = Child<PinchZoom>(world.transform, "PinchZoom");
         Transform rotation = new GameObject("Rotation").transform;
         rotation.SetParent(pinchZoom.transform, false);
-        rotation.localRotation = Quaternion.Euler(60f, 0f, 0f);
         Camera mapCamera = Child<Camera>(rotation, "MapCamera");
-        mapCamera.transform.localPosition = new Vector3(0f, 0f, -120f);
-        mapCamera.fieldOfView = 30f;
+        mapCamera.transform.localPosition = new Vector3(0f, 0f, -cameraDistance);
+        mapCamera.fieldOfView = pinchZoom.maxZoom;
         Camera selectCamera = Child<Camera>(mapCamera.transform, "SelectBuildingCamera");
         Set(pinchZoom, "childCamera", mapCamera);
         Set(pinchZoom, "selectedBuildingCamera", selectCamera);
         Set(pinchZoom, "rotationTransform", rotation);
+        Set(pinchZoom, "boundsCheckDist", cameraDistance);
+        pinchZoom.panLimitLeft = pinchZoom.panLimitRight = pinchZoom.panLimitUp = pinchZoom.panLimitDown = buildingSpacing;
         Set(mapManager, "pinchZoom", pinchZoom);
         Set(mapManager, "selectBuildingCamera", selectCamera.gameObject);
         Mapper(mapCamera, CameraTypes.Map);
@@ -59,7 +62,7 @@ public static partial class Scene
         mapper.cam = _camera;
     }
 
-    /// <summary>A map prefab: the Map with one building a row of each table that names a building of this map.</summary>
+    /// <summary>A map prefab: the Map with its destruction meshes (one for each half built) and one building a row of each table that names a building of this map.</summary>
     static GameObject BuildMap(MapType _type, MiniGameType _game, string _prefix)
     {
         GameObject prefab = EngineHost.NewPrefab(_type.ToString());
@@ -67,6 +70,7 @@ public static partial class Scene
         Map map = prefab.AddComponent<Map>();
         map.mapType = _type;
         map.minigameUnlockedWithMap = _game;
+        map.mapDestructionMeshes = Enumerable.Range(0, 3).Select(i => Child<MeshRenderer>(prefab.transform, "Destruction" + i).gameObject).ToArray();
 
         (string table, Type kind)[] tables =
         {
@@ -89,9 +93,10 @@ public static partial class Scene
     {
         GameObject go = new GameObject(_id);
         go.transform.SetParent(_map, false);
-        go.transform.localPosition = new Vector3((_index % 3 - 1) * buildingSpacing, 0f, (_index / 3 - 1) * buildingSpacing);
+        go.transform.localPosition = new Vector3((_index % 3 - 1) * buildingSpacing, (1 - _index / 3) * buildingSpacing, 0f);
         go.layer = LayerMask.NameToLayer("MapItem");
-        go.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 10f);
+        go.AddComponent<BoxCollider>().size = new Vector3(6f, 6f, 6f);
+        go.AddComponent<Animator>();
         MapItem item = (MapItem)go.AddComponent(_type);
         item.id = _id;
         if (_hasCharacter)

@@ -44,6 +44,9 @@ public class Session
             case "drag":
                 Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])));
                 break;
+            case "pinch":
+                Pinch(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]), Number(words[4]));
+                break;
             case "key":
                 EngineHost.Key(Enum.Parse<KeyCode>(words[1], true));
                 EngineHost.Step();
@@ -90,6 +93,19 @@ public class Session
             }
         }
         EngineHost.Pointer(_to, false);
+        EngineHost.Step();
+    }
+
+    /// <summary>Two fingers, one above the other about the point, go down the first distance apart, move to the second over a few frames and lift.</summary>
+    static void Pinch(Vector2 _centre, float _from, float _to)
+    {
+        for (int i = 0; i <= 10; i++)
+        {
+            Vector2 half = new Vector2(0f, Mathf.Lerp(_from, _to, i / 10f) / 2f);
+            EngineHost.Touches(_centre + half, _centre - half);
+            EngineHost.Step();
+        }
+        EngineHost.Touches();
         EngineHost.Step();
     }
 

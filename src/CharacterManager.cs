@@ -219,13 +219,23 @@ public class CharacterManager
         return collectedCharacters[ _id ];
     }
 
+    /// <summary>
+    /// The place among the collected characters in database order, the order the character
+    /// carousel lists them in.
+    /// </summary>
     public static int GetCollectedCharacterIndex( string _id )
     {
-        for( int i = 0; i < CollectedCharactersIterator.Count; i++ )
+        int index = 0;
+        for( int i = 0; i < CharacterDataBaseIterator.Length; i++ )
         {
-            if( _id == CollectedCharactersIterator[ i ].id )
+            if( _id == CharacterDataBaseIterator[ i ].id )
             {
-                return i;
+                return IsCharacterUnlocked( _id ) ? index : -1;
+            }
+
+            if( IsCharacterUnlocked( CharacterDataBaseIterator[ i ].id ) )
+            {
+                index++;
             }
         }
 

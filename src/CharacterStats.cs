@@ -55,8 +55,8 @@ public class CharacterStats
     
     public bool AddDeath()
     {
-        // Deaths are not counted once this achievement is complete.
-        if( AchievementManager.GetAchievement( "ach_score_aero_1" ).AchievementState != AchievementState.Achieved )
+        // Deaths are counted only once this achievement has been achieved and seen.
+        if( AchievementManager.GetAchievement( "ach_score_aero_1" ).AchievementState == AchievementState.Achieved )
         {
             numberOfDeaths++;
         }

@@ -194,9 +194,16 @@ public abstract class MapItem : MonoBehaviour {
 
         uiMap.RegisterActiveMapItem(this);
 
-        // Remove "AchievementUnlocked" notification after the map item has been selected
+        // Remove "AchievementUnlocked" notification after the map item has been selected; its
+        // achievements have now been seen
         if (CurrentMapItemState == MapItemState.Demolished && AchievementsCompletedButNotSeen) {
             RemoveNotification();
+            for (int i = 0; i < Info.repairAchievements.Length; i++) {
+                Achievement achievement = AchievementManager.GetAchievement(Info.repairAchievements[i]);
+                if (achievement.AchievementState == AchievementState.AchievedButNotSeen) {
+                    achievement.SetAchievementState(AchievementState.Achieved);
+                }
+            }
         }
 
         // Moves the whole item to layer 17 while selected; OnDeselect moves it back to 0 and then

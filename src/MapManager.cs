@@ -361,6 +361,14 @@ public class MapManager : MonoBehaviour
 			++count;
 		}
 		
+		// Every map reads its saved lock state before any map item is read, since an item whose
+		// repair finished while the game was closed completes in Map.Init and refreshes the lock
+		// states of all maps.
+		for (int i = 0; i < allMaps.Length; ++i)
+		{
+			allMaps[i].RefreshMapLockState();
+		}
+
 		count = 0;
 		
 		while (count < allMaps.Length) 

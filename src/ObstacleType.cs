@@ -51,7 +51,12 @@ public enum ObstacleType
 	Ski_Tree_Group_Tall,
 	Ski_Tree_Single_Short,
 	Ski_Tree_Single_Tall,
+	SpaceDrift_BlackHole,
+	SpaceDrift_Debris,
+	SpaceDrift_Rocket,
 	SpaceDrift_TV,
+	SpaceDrift_UFO,
+	SpaceDrift_Vortex,
 	// Last: the "unknown" type, one past every real obstacle.
 	Count
 }

@@ -79,6 +79,7 @@ public class ScrollSnap : MonoBehaviour
 		if (InputUtil.MousePressed())
 		{
 			dragging = rect.enabled && IsOverRect(InputUtil.MousePosition());
+			lastPointerX = pointerX;
 		}
 		else if (!InputUtil.IsMouseDown())
 		{

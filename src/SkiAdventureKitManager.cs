@@ -39,8 +39,10 @@ public class SkiAdventureKitManager : KitManager
     private KitDifficulty lastDifficulty;
     private RecycleStack recycleStack = new RecycleStack();
 
+    // This hides KitManager.OnDisable, so it unloads the kits itself, which also brings the flags back.
     private void OnDisable()
     {
+        UnloadAllKits();
         recycleStack.Empty();
     }
 

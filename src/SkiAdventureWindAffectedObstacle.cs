@@ -21,8 +21,8 @@ public class SkiAdventureWindAffectedObstacle : MonoBehaviour
 
 		if (_kit != null)
 		{
-			// A positive angle about z tips the top toward -x, so a wind blowing Right (+x) needs a negative one.
-			float angle = _kit.WindDirection == SkiAdventureWindManager.WindDirection.Right ? -leanAngle : leanAngle;
+			// A positive angle about z tips the top toward -x, the way a wind blowing Right pushes.
+			float angle = _kit.WindDirection == SkiAdventureWindManager.WindDirection.Right ? leanAngle : -leanAngle;
 			transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward) * transform.rotation;
 		}
 	}

@@ -13,7 +13,8 @@ public class SkiAdventureWindManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The way the wind blows, and the way the skier faces: Right pushes toward +x, Left toward -x.
+	/// The way the wind blows, and the way the skier faces: Right is the skier's right as he heads down the slope
+	/// (-z), toward -x; Left toward +x.
 	/// </summary>
 	public enum WindDirection
 	{
@@ -64,7 +65,7 @@ public class SkiAdventureWindManager : MonoBehaviour
 			push *= intoWindFactor;
 		}
 
-		return Direction == WindDirection.Right ? push : -push;
+		return Direction == WindDirection.Right ? -push : push;
 	}
 
 	#endregion

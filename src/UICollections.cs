@@ -494,7 +494,7 @@ public class UICollections : UICharacterScroll
         clearCostumeHighlight.SetActive(string.IsNullOrEmpty(lastSelectedCosmeticId));
 
         // Send character to hospital if they should be dead
-        CharacterManager.CurrentCharacterStats.HospitaliseIfDead();
+        selectedCharacterStats.HospitaliseIfDead();
 
         // Update text
         CosmeticSystem.CosmeticItemParams cosmeticItemParams = CosmeticSystem.GetCosmeticItemParams(lastSelectedCosmeticId);

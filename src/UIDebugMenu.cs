@@ -57,9 +57,9 @@ public class UIDebugMenu : MonoBehaviour
     //
     public void Reset()
     {
-        // Wipes all saved prefs and reloads the scene; timeScale is reset so a paused game does
-        // not stay frozen after reload.
-        PlayerPrefs.DeleteAll();
+        // Wipes all saved prefs, buffered ones too, and reloads the scene; timeScale is reset so a
+        // paused game does not stay frozen after reload.
+        SaveHandler.DeleteAll();
         Time.timeScale = 1;
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }

@@ -430,6 +430,7 @@ public class UIMap : MonoBehaviour
             string eventName = string.Format(Analytics.kEvClaimedBuildingCharacter, activeMapItem.Info.characterId.ToLower());
             var data = new Dictionary<string, object>() {{"rarity", rarity.ToString()}};
             Analytics.LogEvent(eventName, data);
+            ManagersMaster.UIMaster.PanelManager.EnableScreen(PanelID.Unlock);
             ManagersMaster.UIMaster.UIUnlock.InitUnlock(true, activeMapItem.Info.characterId, rarity);
 
             // The state must change before SetAppropriateUI so that the Built hierarchy is chosen.

@@ -146,7 +146,8 @@ namespace UnityEngine.Purchasing
 
         public void OnPurchaseComplete(Product product)
         {
-			onPurchaseComplete.Invoke(product);
+			if (product.definition.id == productId)
+				onPurchaseComplete.Invoke(product);
         }
 
         public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)

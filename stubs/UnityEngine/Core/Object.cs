@@ -118,9 +118,13 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go)
+            if (go && go.transform.parent == null)
             {
-                go.transform.root.gameObject.m_DontDestroyOnLoad = true;
+                go.m_DontDestroyOnLoad = true;
+            }
+            else if (go)
+            {
+                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
             }
         }
 

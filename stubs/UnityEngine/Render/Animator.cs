@@ -39,6 +39,7 @@ namespace UnityEngine
 
         [SerializeField] private RuntimeAnimatorController m_Controller;
         [SerializeField] internal List<EventEntry> m_Events = new List<EventEntry>();
+        [SerializeField] internal string m_DefaultState;
         private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         private readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
         private readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
@@ -72,12 +73,21 @@ namespace UnityEngine
         /// <summary>A trigger reset before the animator's update never fires: its events are dropped.</summary>
         public void ResetTrigger(string name)
         {
-            s_Pending.RemoveAll(p => p.animator == this && p.key == name);
+            s_Pending.RemoveAll(p => p.animator == this && p.key.Split(' ')[0] == name);
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             Enter(stateName);
+        }
+
+        /// <summary>Each time the animator is enabled it starts again from its controller's default state.</summary>
+        private void OnEnable()
+        {
+            if (!string.IsNullOrEmpty(m_DefaultState))
+            {
+                Enter(m_DefaultState);
+            }
         }
 
         public void Rebind()
@@ -97,10 +107,28 @@ namespace UnityEngine
         private void Enter(string name)
         {
             m_State = name;
-            if (m_Events.Exists(e => e.key == name))
+            foreach (string key in new HashSet<string>(m_Events.ConvertAll(e => e.key)))
             {
-                s_Pending.Add(new Pending { animator = this, key = name, frame = Time.frameCount });
+                if (Fires(key, name))
+                {
+                    s_Pending.Add(new Pending { animator = this, key = key, frame = Time.frameCount });
+                }
             }
+        }
+
+        /// <summary>A key is the trigger or state name, then any "Parameter=value" int conditions the transition to the clip has.</summary>
+        private bool Fires(string key, string name)
+        {
+            string[] parts = key.Split(' ');
+            for (int i = 1; i < parts.Length; i++)
+            {
+                string[] condition = parts[i].Split('=');
+                if (GetInteger(condition[0]) != int.Parse(condition[1]))
+                {
+                    return false;
+                }
+            }
+            return parts[0] == name;
         }
 
         /// <summary>Called once a frame by the frame loop: sends the events queued in an earlier frame to the animator's GameObject.</summary>
