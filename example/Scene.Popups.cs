@@ -22,9 +22,11 @@ public static partial class Scene
             container.largeImage = Child<Image>(container.transform, "Image");
             Button confirm = Child<Button>(container.transform, "Confirm");
             container.confirmButtonText = Child<Text>(confirm.transform, "Label");
+            container.confirmButtonText.text = "OK";
             confirm.onClick.AddListener(_popups.OnConfirm);
             Button cancel = Child<Button>(container.transform, "Cancel");
             container.cancelButtonText = Child<Text>(cancel.transform, "Label");
+            container.cancelButtonText.text = "Cancel";
             cancel.onClick.AddListener(_popups.OnCancel);
             container.cancelButton = cancel.gameObject;
         }

@@ -47,6 +47,7 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         internal bool m_Enabled = true;
+        internal bool m_EnableSent;
 
         public bool enabled
         {
@@ -58,6 +59,7 @@ namespace UnityEngine
                     m_Enabled = value;
                     if (m_Awoken && gameObject.activeInHierarchy)
                     {
+                        m_EnableSent = value;
                         EngineHost.Send(this, value ? "OnEnable" : "OnDisable", null);
                     }
                 }

@@ -286,8 +286,9 @@ namespace StandIn
                 c.m_Awoken = true;
                 Send(c, "Awake", null);
             }
-            if (c is Behaviour b && b.m_Enabled && IsLive(c))
+            if (c is Behaviour b && b.m_Enabled && IsLive(c) && !b.m_EnableSent)
             {
+                b.m_EnableSent = true;
                 Send(c, "OnEnable", null);
             }
         }
@@ -316,8 +317,9 @@ namespace StandIn
                 }
                 else if (c.m_Awoken)
                 {
-                    if (c is Behaviour b && b.m_Enabled)
+                    if (c is Behaviour b && b.m_EnableSent)
                     {
+                        b.m_EnableSent = false;
                         Send(c, "OnDisable", null);
                     }
                     if (c is MonoBehaviour mb)
