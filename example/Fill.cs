@@ -63,7 +63,7 @@ public static class Fill
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && (field.Attributes & FieldAttributes.NotSerialized) == 0
+                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute))
                     && !(field.IsDefined(typeof(HideInInspector)) && typeof(Object).IsAssignableFrom(field.FieldType))
                     && !typeof(Delegate).IsAssignableFrom(field.FieldType))
                 {

@@ -23,8 +23,7 @@ public static partial class Scene
             Set(body, "lockedMaterial", new Material((Shader)null) { name = "Locked" });
             foreach (NodeLocator locator in Enum.GetValues(typeof(NodeLocator)))
             {
-                GameObject node = new GameObject(locator.ToString());
-                node.transform.SetParent(prefab.transform, false);
+                GameObject node = Node(prefab.transform, locator.ToString());
                 node.AddComponent<CharacterLocatorNotifier>().locatorID = locator;
                 if (locator == NodeLocator.Cosmetics)
                 {

@@ -37,7 +37,7 @@ public static partial class Scene
     /// <summary>Store/Gifts: a button a chest rarity ({rarity}Chest) with its price and its Buy or NotEnough state.</summary>
     static void BuildChestButtons(UIStore _store)
     {
-        GameObject gifts = UIObject(_store.transform, "Gifts");
+        GameObject gifts = Node(_store.transform, "Gifts", _ui: true);
         foreach (ChestSystem.ChestRarities rarity in Enum.GetValues(typeof(ChestSystem.ChestRarities)))
         {
             Button button = UIButton(gifts.transform, rarity + "Chest");
@@ -45,8 +45,8 @@ public static partial class Scene
             Set(chest, "defaultVariablesCostVariable", rarity + "ChestCost");
             Set(chest, "chestRarity", rarity);
             Set(chest, "costText", Child<Text>(button.transform, "Cost"));
-            Set(chest, "hasEnoughCurrencyGroup", UIObject(button.transform, "Buy"));
-            Set(chest, "notEnoughCurrencyGroup", UIObject(button.transform, "NotEnough"));
+            Set(chest, "hasEnoughCurrencyGroup", Node(button.transform, "Buy", _ui: true));
+            Set(chest, "notEnoughCurrencyGroup", Node(button.transform, "NotEnough", _ui: true));
             button.onClick.AddListener(chest.Purchase);
         }
     }
@@ -65,20 +65,20 @@ public static partial class Scene
         EngineHost.AddAnimationEvent(animator, "Claim", "StopChestOpenPFX", "ProgressUnlock");
         EngineHost.AddAnimationEvent(animator, "Restart", "InitNextUnlock");
 
-        GameObject chest = UIObject(panel, "Chest");
+        GameObject chest = Node(panel, "Chest", _ui: true);
         Set(_unlock, "chest3DRoot", chest);
-        Set(_unlock, "commonChestHierarchy", new[] { UIObject(chest.transform, "Common") });
-        Set(_unlock, "rareChestHierarchy", new[] { UIObject(chest.transform, "Rare") });
-        Set(_unlock, "epicChestHierarchy", new[] { UIObject(chest.transform, "Epic") });
+        Set(_unlock, "commonChestHierarchy", new[] { Node(chest.transform, "Common", _ui: true) });
+        Set(_unlock, "rareChestHierarchy", new[] { Node(chest.transform, "Rare", _ui: true) });
+        Set(_unlock, "epicChestHierarchy", new[] { Node(chest.transform, "Epic", _ui: true) });
         Set(_unlock, "progressUnlockButton", UIButton(panel, "Open", _unlock.ProgressUnlock).gameObject);
 
-        GameObject reward = UIObject(panel, "Reward", false);
+        GameObject reward = Node(panel, "Reward", _active: false, _ui: true);
         Set(_unlock, "postOpenHierarchy", reward);
         Set(_unlock, "txtRewardName", Child<Text>(reward.transform, "Name"));
-        Set(_unlock, "commonRewardHierarchy", UIObject(reward.transform, "Common", false));
-        Set(_unlock, "rareRewardHierarchy", UIObject(reward.transform, "Epic", false));
-        Set(_unlock, "epicRewardHierarchy", UIObject(reward.transform, "Legendary", false));
-        GameObject duplicate = UIObject(reward.transform, "Duplicate", false);
+        Set(_unlock, "commonRewardHierarchy", Node(reward.transform, "Common", _active: false, _ui: true));
+        Set(_unlock, "rareRewardHierarchy", Node(reward.transform, "Epic", _active: false, _ui: true));
+        Set(_unlock, "epicRewardHierarchy", Node(reward.transform, "Legendary", _active: false, _ui: true));
+        GameObject duplicate = Node(reward.transform, "Duplicate", _active: false, _ui: true);
         Set(_unlock, "duplicateHierarchy", duplicate);
         Set(_unlock, "duplicateTokenAmountText", Child<Text>(duplicate.transform, "Tokens"));
         UIButton(reward.transform, "Claim", _unlock.ClaimReward);
@@ -109,27 +109,27 @@ public static partial class Scene
         Set(_collections, "characterShadowPrefab", EngineHost.NewPrefab("CollectionsShadow"));
         UIButton(screen, "Rotate", _collections.StartRotationTouch);
 
-        Set(_collections, "collectionsHierarchy", UIObject(screen, "Collections"));
+        Set(_collections, "collectionsHierarchy", Node(screen, "Collections", _ui: true));
         Set(_collections, "beanNames", new[] { Child<Text>(screen, "Name") });
         Set(_collections, "collectionBtn", UIButton(screen, "CollectionTab", _collections.CollectionSelected));
-        GameObject equipButton = UIObject(screen, "EquipButton");
+        GameObject equipButton = Node(screen, "EquipButton", _ui: true);
         Set(_collections, "equipBtnContainer", equipButton);
         Button equipTab = UIButton(equipButton.transform, "EquipTab", _collections.EquipSelected);
         Set(_collections, "equipBtn", equipTab);
-        Set(_collections, "equipBtnNewNotification", UIObject(equipTab.transform, "New"));
-        GameObject footer = UIObject(screen, "Footer", false);
+        Set(_collections, "equipBtnNewNotification", Node(equipTab.transform, "New", _ui: true));
+        GameObject footer = Node(screen, "Footer", _active: false, _ui: true);
         Child<Text>(footer.transform, "Text");
         Set(_collections, "footerNote", footer);
 
-        GameObject equip = UIObject(screen, "Equip", false);
+        GameObject equip = Node(screen, "Equip", _active: false, _ui: true);
         Set(_collections, "equipHierarchy", equip);
-        Set(_collections, "cosmeticItemsContainer", UIObject(equip.transform, "Items").transform);
+        Set(_collections, "cosmeticItemsContainer", Node(equip.transform, "Items", _ui: true).transform);
         Set(_collections, "cosmeticItemPrefab", CosmeticItemPrefab());
         Button clear = UIButton(equip.transform, "Default", () => _collections.SelectItem(string.Empty));
-        Set(_collections, "clearCostumeHighlight", UIObject(clear.transform, "Highlight"));
-        Set(_collections, "lockedCosmeticBtn", UIObject(equip.transform, "Locked"));
+        Set(_collections, "clearCostumeHighlight", Node(clear.transform, "Highlight", _ui: true));
+        Set(_collections, "lockedCosmeticBtn", Node(equip.transform, "Locked", _ui: true));
 
-        GameObject lives = UIObject(screen, "LivesPopup", false);
+        GameObject lives = Node(screen, "LivesPopup", _active: false, _ui: true);
         Set(_collections, "livesPopup", lives);
         Set(_collections, "livesPopupAnimator", lives.AddComponent<Animator>());
         UIButton(lives.transform, "Confirm", _collections.LivesPopupConfirm, () => lives.SetActive(false));
@@ -159,12 +159,12 @@ public static partial class Scene
         for (int i = 0; i < freeCharacters.Length; i++)
         {
             _free.freeCharacters.Add(new UIFreeCharacter.FreCharacter { id = freeCharacters[i].id, adCount = freeCharacters[i].ads });
-            UIFreeCharacterButton button = UIObject(_free.transform, freeCharacters[i].id).AddComponent<UIFreeCharacterButton>();
+            UIFreeCharacterButton button = Node(_free.transform, freeCharacters[i].id, _ui: true).AddComponent<UIFreeCharacterButton>();
             Set(button, "index", i);
-            GameObject unlocked = UIObject(button.transform, "Unlocked");
+            GameObject unlocked = Node(button.transform, "Unlocked", _ui: true);
             Set(button, "unlockedState", unlocked);
             UIButton(unlocked.transform, "Watch", button.WatchAd);
-            Set(button, "lockedState", UIObject(button.transform, "Locked"));
+            Set(button, "lockedState", Node(button.transform, "Locked", _ui: true));
         }
     }
 
@@ -181,7 +181,7 @@ public static partial class Scene
     /// <summary>The hospital (Hospital): two beds with their timers, the waiting list, Back to the map.</summary>
     static void BuildHospital(UIHospital _hospital, PanelManager _panels)
     {
-        Set(_hospital, "beds", new[] { UIObject(_hospital.transform, "Bed1").transform, UIObject(_hospital.transform, "Bed2").transform });
+        Set(_hospital, "beds", new[] { Node(_hospital.transform, "Bed1", _ui: true).transform, Node(_hospital.transform, "Bed2", _ui: true).transform });
         Set(_hospital, "bedTimerTexts", new[] { Child<Text>(_hospital.transform, "Timer1"), Child<Text>(_hospital.transform, "Timer2") });
         UIWaitingListEntry entry = EngineHost.NewPrefab("Patient").AddComponent<UIWaitingListEntry>();
         Fill.All(entry.gameObject);

@@ -1,7 +1,6 @@
 // The map screen of the scene: the HUD with the building badges, the building panel with its repair, speed-up,
 // collect, boost and claim buttons, the badge and coin label prefabs, the coin flyout, and the travel screens.
 using System.Linq;
-using System.Reflection;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Events;
@@ -14,56 +13,56 @@ public static partial class Scene
         UIMap map = _ui.GetComponentInChildren<UIMap>(true);
         PanelManager panels = _ui.GetComponentInChildren<PanelManager>(true);
 
-        GameObject hud = MapNode(map.transform, "HUD");
+        GameObject hud = Node(map.transform, "HUD");
         map.hudAnimController = MapToggle(hud);
-        Set(map, "buildingNotificationContainer", MapNode(hud.transform, "Badges").transform);
+        Set(map, "buildingNotificationContainer", Node(hud.transform, "Badges").transform);
         foreach (string badge in new[] { "newMapNotification", "newMiniGameNotification" })
         {
-            GameObject go = MapNode(hud.transform, badge);
+            GameObject go = Node(hud.transform, badge);
             go.SetActive(false);
             Set(map, badge, go);
         }
 
         // The building panel; its "Transitioning" clip runs the registered action and the completion flash.
-        GameObject info = MapNode(map.transform, "BuildingInfo");
+        GameObject info = Node(map.transform, "BuildingInfo");
         map.buildingInfoAnimController = MapToggle(info);
         info.AddComponent<UIMapNotifier>();
         EngineHost.AddAnimationEvent(map.buildingInfoAnimController.animator, "Transitioning", "CallAction", "PlayFlashIfNecessary");
         Set(map, "buildingNameTxt", Child<Text>(info.transform, "Name"));
         Set(map, "buildingAttributeTxt", Child<Text>(info.transform, "Description"));
 
-        Transform demolished = MapNode(info.transform, "Demolished").transform;
+        Transform demolished = Node(info.transform, "Demolished").transform;
         Set(map, "demolishedHierarchiesToEnable", new[] { demolished.gameObject });
         Set(map, "costToRepairTxt", new[] { Child<Text>(demolished, "Cost") });
         Set(map, "timeToRepairTxt", Child<Text>(demolished, "Time"));
         Set(map, "buildingHUDAchievements", Enumerable.Range(1, 3).Select(i => Child<BuildingHUDAchievement>(demolished, "Mission" + i)).ToArray());
-        Set(map, "repairButtonActive", MapButton(demolished, "Repair", map.RegisterRepair));
-        Set(map, "repairButtonLocked", MapButton(demolished, "RepairLocked", map.BuildingRepairLockedPressed));
+        Set(map, "repairButtonActive", UIButton(demolished, "Repair", map.RegisterRepair).gameObject);
+        Set(map, "repairButtonLocked", UIButton(demolished, "RepairLocked", map.BuildingRepairLockedPressed).gameObject);
 
-        Transform repairing = MapNode(info.transform, "InConstruction").transform;
+        Transform repairing = Node(info.transform, "InConstruction").transform;
         Set(map, "inConstructionHierarchiesToEnable", new[] { repairing.gameObject });
         Set(map, "buildingProgressFillBar", Child<Slider>(repairing, "Progress"));
         Set(map, "buildingProgressCountdownTxt", Child<Text>(repairing, "Countdown"));
-        Set(map, "speedUpButton", MapButton(repairing, "SpeedUp", map.RegisterSpeedUp));
+        Set(map, "speedUpButton", UIButton(repairing, "SpeedUp", map.RegisterSpeedUp).gameObject);
 
-        Transform coins = MapNode(info.transform, "CoinCollection").transform;
+        Transform coins = Node(info.transform, "CoinCollection").transform;
         Set(map, "coinCollectionHierarchiesToEnable", new[] { coins.gameObject });
-        map.tokensAvailable = MapButton(coins, "Collect", map.TriggerBuildingSpecificAction);
-        map.tokensEmpty = MapNode(coins, "Empty");
+        map.tokensAvailable = UIButton(coins, "Collect", map.TriggerBuildingSpecificAction).gameObject;
+        map.tokensEmpty = Node(coins, "Empty");
         map.collectedTokensTxt = Child<Text>(coins, "Amount");
 
-        Transform perk = MapNode(info.transform, "PerkActivation").transform;
+        Transform perk = Node(info.transform, "PerkActivation").transform;
         Set(map, "perkActivationHierarciesToEnable", new[] { perk.gameObject });
-        map.boostAvailable = MapButton(perk, "Boost", map.TriggerBuildingSpecificAction);
-        map.boostLocked = MapNode(perk, "Active");
+        map.boostAvailable = UIButton(perk, "Boost", map.TriggerBuildingSpecificAction).gameObject;
+        map.boostLocked = Node(perk, "Active");
         map.boostDurationFill = Child<Slider>(perk, "Duration");
         map.boostDescriptionTxt = Child<Text>(perk, "Description");
         map.perkActiveCountdownTxt = Child<Text>(perk, "Countdown");
 
-        Transform character = MapNode(info.transform, "CharacterUnlocked").transform;
+        Transform character = Node(info.transform, "CharacterUnlocked").transform;
         Set(map, "characterUnlockedHierarchiesToEnable", new[] { character.gameObject });
         Set(map, "characterUnlockedNameTxt", Child<Text>(character, "Name"));
-        MapButton(character, "Claim", map.ClaimCharacter);
+        UIButton(character, "Claim", map.ClaimCharacter);
 
         Set(map, "repairNotificationPrefab", MapBadge<RepairInProgressNotification>("RepairInProgress", null));
         Set(map, "cashNotificationPrefab", MapBadge<CashNotification>("CashActive", b => b.CollectCash));
@@ -83,17 +82,14 @@ public static partial class Scene
         Set(map, "coinCollectedNotificationPrefab", label);
 
         // The coin that flies straight from a cash building to the token counter.
-        GameObject flyout = EngineHost.NewPrefab("PFX_CashFlyout");
-        flyout.AddComponent<ParticleSystem>();
+        GameObject flyout = PFX("PFX_CashFlyout");
         HUDPickupFlyout pickup = flyout.AddComponent<HUDPickupFlyout>();
-        Transform[] pickups = { MapNode(flyout.transform, "Coin").transform };
+        Transform[] pickups = { Node(flyout.transform, "Coin").transform };
         Set(pickup, "transformsToMove", pickups);
         Set(pickup, "shrinkTargets", pickups);
         Set(pickup, "randomVelocity", 0f);
         Fill.All(flyout);
-        PFXManager pfx = _ui.transform.parent.GetComponentInChildren<PFXManager>(true);
-        FieldInfo pfxPrefabs = typeof(PFXManager).GetField("pfxPrefabs", BindingFlags.Instance | BindingFlags.NonPublic);
-        pfxPrefabs.SetValue(pfx, ((GameObject[])pfxPrefabs.GetValue(pfx) ?? new GameObject[0]).Append(flyout).ToArray());
+        AddPFX(_world, flyout);
 
         BuildTravel(_ui, panels);
     }
@@ -112,13 +108,10 @@ public static partial class Scene
             Set(button, "builtCountTxt", Child<Text>(button.transform, "Built"));
             Set(button, "totalCountTxt", Child<Text>(button.transform, "Total"));
             Set(button, "fillBar", Child<Image>(button.transform, "Fill"));
-            GameObject go = MapButton(button.transform, "Go", button.Navigate);
-            go.GetComponent<Button>().onClick.AddListener(() => _panels.EnableScreen(PanelID.TravelTransition));
-            Set(button, "unlockedState", go);
-            Set(button, "lockedState", MapNode(button.transform, "Locked"));
+            Set(button, "unlockedState", UIButton(button.transform, "Go", button.Navigate, () => _panels.EnableScreen(PanelID.TravelTransition)).gameObject);
+            Set(button, "lockedState", Node(button.transform, "Locked"));
         }
-        GameObject back = MapButton(travel.transform, "Back", travel.OnBackPressed);
-        back.GetComponent<Button>().onClick.AddListener(travel.Switch);
+        UIButton(travel.transform, "Back", travel.OnBackPressed, travel.Switch);
 
         GameObject transition = _ui.canvasRectTransform.Find("TravelTransition").gameObject;
         Animator animator = transition.AddComponent<Animator>();
@@ -126,20 +119,6 @@ public static partial class Scene
         transition.AddComponent<UIMapNotifier>();
         EngineHost.SetDefaultState(animator, "Travel");
         EngineHost.AddAnimationEvent(animator, "Travel", "Navigate", "ReturnToMap");
-    }
-
-    static GameObject MapNode(Transform _parent, string _name)
-    {
-        GameObject go = new GameObject(_name);
-        go.transform.SetParent(_parent, false);
-        return go;
-    }
-
-    static GameObject MapButton(Transform _parent, string _name, UnityAction _onClick)
-    {
-        Button button = Child<Button>(_parent, _name);
-        button.onClick.AddListener(_onClick);
-        return button.gameObject;
     }
 
     /// <summary>A panel shown and hidden by its animator's "On" bool.</summary>

@@ -2,7 +2,6 @@
 // menu, the end-of-round screen, and the whole Aeroplane Cruise game under the world.
 using System;
 using System.Linq;
-using System.Reflection;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Events;
@@ -29,34 +28,13 @@ public static partial class Scene
         BuildAeroplaneCruise(_world);
     }
 
-    /// <summary>A button object under the parent; each listener is a call the inspector would wire.</summary>
-    static Button UIButton(Transform _parent, string _name, params UnityAction[] _listeners)
-    {
-        Button button = Child<Button>(_parent, _name);
-        button.gameObject.AddComponent<RectTransform>();
-        foreach (UnityAction listener in _listeners)
-        {
-            button.onClick.AddListener(listener);
-        }
-        return button;
-    }
-
-    static GameObject UIObject(Transform _parent, string _name, bool _active = true)
-    {
-        GameObject go = new GameObject(_name);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(_parent, false);
-        go.SetActive(_active);
-        return go;
-    }
-
     /// <summary>
     /// Map/MiniGames opens the list (Map/UIMiniGameSelect); a button a game, named by its MiniGameType, loads the game
     /// and shows the character choice; a locked game shows its {type}_Locked object instead.
     /// </summary>
     static void BuildGameSelect(Transform _map, UIMiniGameStart _start)
     {
-        GameObject selectObject = UIObject(_map, "UIMiniGameSelect", false);
+        GameObject selectObject = Node(_map, "UIMiniGameSelect", _active: false, _ui: true);
         UIMiniGameSelect select = selectObject.AddComponent<UIMiniGameSelect>();
         UIButton(_map, "MiniGames", () => selectObject.SetActive(true));
         UIButton(selectObject.transform, "Close", () => selectObject.SetActive(false));
@@ -73,7 +51,7 @@ public static partial class Scene
             button.onClick.AddListener(() => _start.gameObject.SetActive(true));
             locks[i] = new UIMiniGameSelect.MapLockDependancy
             {
-                dependancy = mapType, iAPKey = "", unlockedObject = button.gameObject, lockedObject = UIObject(selectObject.transform, game + "_Locked"),
+                dependancy = mapType, iAPKey = "", unlockedObject = button.gameObject, lockedObject = Node(selectObject.transform, game + "_Locked", _ui: true),
             };
         }
         Set(select, "mapLockDependancies", locks);
@@ -120,8 +98,8 @@ public static partial class Scene
         GameObject prefab = EngineHost.NewPrefab("CharacterScrollContainer");
         prefab.AddComponent<RectTransform>();
         UI_CharacterScrollContainer container = prefab.AddComponent<UI_CharacterScrollContainer>();
-        container.artContainer = UIObject(prefab.transform, "Art").transform;
-        container.shadow = UIObject(prefab.transform, "Shadow").transform;
+        container.artContainer = Node(prefab.transform, "Art", _ui: true).transform;
+        container.shadow = Node(prefab.transform, "Shadow", _ui: true).transform;
         return prefab;
     }
 
@@ -153,12 +131,12 @@ public static partial class Scene
         };
         foreach ((string container, string field, Type type) in groups)
         {
-            GameObject go = UIObject(_hud, container, false);
+            GameObject go = Node(_hud, container, _active: false, _ui: true);
             Set(hud, char.ToLower(container[0]) + container.Substring(1) + "Container", go);
             Set(hud, field, go.AddComponent(type));
         }
 
-        GameObject menu = UIObject(_hud, "PauseMenu", false);
+        GameObject menu = Node(_hud, "PauseMenu", _active: false, _ui: true);
         Set(hud, "darkenator", menu);
         UIPauseDisplay display = menu.AddComponent<UIPauseDisplay>();
         UIButton(menu.transform, "Resume", pause.TimedUnpause);
@@ -190,7 +168,7 @@ public static partial class Scene
         Set(_eor, "characterNameTexts", new[] { Child<Text>(info.transform, "Name") });
         Set(_eor, "scoreText", Child<Text>(_eor.transform, "Score"));
         Set(_eor, "yourBestText", Child<Text>(_eor.transform, "Best"));
-        Set(_eor, "scoreBoostedBadge", UIObject(_eor.transform, "ScoreBoosted", false));
+        Set(_eor, "scoreBoostedBadge", Node(_eor.transform, "ScoreBoosted", _active: false, _ui: true));
 
         Set(_eor, "retryButton", UIButton(_eor.transform, "Retry", _eor.Restart, () => _panels.SwitchToScreen(PanelID.EOR, PanelID.HUD_MiniGame)).gameObject);
         Button boost = UIButton(_eor.transform, "RetryScoreBoost", _eor.ScoreMultiplierPressed);
@@ -203,6 +181,26 @@ public static partial class Scene
         Set(_eor, "skipButton", UIButton(_eor.transform, "Skip", _eor.SkipToNav));
     }
 
+    /// <summary>A mini-game's game component on its inactive root under the world, with its type, localisation id and highscore key.</summary>
+    static T MiniGameRoot<T>(WorldSpaceMaster _world, string _name, MiniGameType _type, string _localisationID, Inventory.CurrencyTypes _highscoreKey) where T : MiniGame
+    {
+        T game = Node(_world.transform, _name, _active: false).AddComponent<T>();
+        game.miniGameType = _type;
+        game.localisationID = _localisationID;
+        game.highscoreKey = _highscoreKey;
+        return game;
+    }
+
+    /// <summary>The kits' score bands: 200 points a difficulty from very easy up, the hard one open-ended.</summary>
+    static void KitRanges(KitManager _kits)
+    {
+        string[] difficulties = { "veryEasy", "easy", "medium", "hard" };
+        for (int i = 0; i < difficulties.Length; i++)
+        {
+            Set(_kits, difficulties[i] + "Range", new RangeOfIntegers { Min = i * 200, Max = i == 3 ? int.MaxValue : i * 200 + 199 });
+        }
+    }
+
     /// <summary>Aeroplane Cruise flies along +x this high above the map's ground, out of the map's colliders.</summary>
     const float aeroHeight = 100f;
 
@@ -213,13 +211,9 @@ public static partial class Scene
     /// </summary>
     static void BuildAeroplaneCruise(WorldSpaceMaster _world)
     {
-        GameObject root = new GameObject("AeroplaneCruise");
-        root.SetActive(false);
-        root.transform.SetParent(_world.transform, false);
-        AeroplaneCruiseManager game = root.AddComponent<AeroplaneCruiseManager>();
-        game.miniGameType = MiniGameType.AeroplaneCruise;
-        game.localisationID = "minigame_aeroplanecruise";
-        game.highscoreKey = Inventory.CurrencyTypes.AeroplaneCruise_HighScore;
+        AeroplaneCruiseManager game = MiniGameRoot<AeroplaneCruiseManager>(_world, "AeroplaneCruise", MiniGameType.AeroplaneCruise, "minigame_aeroplanecruise",
+            Inventory.CurrencyTypes.AeroplaneCruise_HighScore);
+        GameObject root = game.gameObject;
         Set(game, "inputBufferTime", 0.1f);
         Set(game, "inputBufferFrameSkips", 2);
         Set(game, "safeImpactPFXName", "SafeImpact_PFX");
@@ -232,12 +226,10 @@ public static partial class Scene
         Set(game, "startSpeed", 6f);
         Set(game, "startSpeedDecayTime", 1f);
 
-        Transform player = new GameObject("Player").transform;
-        player.SetParent(root.transform, false);
+        Transform player = Node(root.transform, "Player").transform;
         player.gameObject.AddComponent<Animator>();
         Set(game, "player", player);
-        game.playerArt = new GameObject("PlayerArt").transform;
-        game.playerArt.SetParent(player, false);
+        game.playerArt = Node(player, "PlayerArt").transform;
         BoxCollider collider = Child<BoxCollider>(player, "Collider");
         collider.gameObject.layer = (int)Layer.Player;
         collider.isTrigger = true;
@@ -248,10 +240,8 @@ public static partial class Scene
         Set(game, "defaultPlaneArt", PlaneArt(player, "Plane"));
         Set(game, "bunglePlaneArt", PlaneArt(player, "BunglePlane"));
 
-        Transform rig = new GameObject("CameraRig").transform;
-        rig.SetParent(root.transform, false);
-        Transform shake = new GameObject("Shake").transform;
-        shake.SetParent(rig, false);
+        Transform rig = Node(root.transform, "CameraRig").transform;
+        Transform shake = Node(rig, "Shake").transform;
         Camera camera = Child<Camera>(shake, "Camera");
         camera.fieldOfView = 60f;
         Mapper(camera, CameraTypes.AeroplaneCruiseMiniGame);
@@ -267,46 +257,28 @@ public static partial class Scene
         Set(impact, "shakeInfo", new AdditiveScreenShake.ShakeInfo { uniqueID = "Death", shakeSpeed = 40f, totalShakeTime = 0.5f, ShakeMagnitude = new Vector2(0.5f, 0.5f) });
         Set(game, "deathImpactHandler", impact);
 
-        Set(game, "startLocator", Locator(root.transform, "StartLocator", new Vector3(0f, aeroHeight + 10f, 0f)));
-        Set(game, "heightCap", Locator(root.transform, "HeightCap", new Vector3(0f, aeroHeight + 0.5f, 0f)));
-        Set(game, "cameraHeightCap", Locator(root.transform, "CameraHeightCap", new Vector3(0f, aeroHeight + 10f, 0f)));
-        Set(game, "worldCanvas", Locator(root.transform, "WorldCanvas", Vector3.zero));
+        Set(game, "startLocator", Node(root.transform, "StartLocator", new Vector3(0f, aeroHeight + 10f, 0f)).transform);
+        Set(game, "heightCap", Node(root.transform, "HeightCap", new Vector3(0f, aeroHeight + 0.5f, 0f)).transform);
+        Set(game, "cameraHeightCap", Node(root.transform, "CameraHeightCap", new Vector3(0f, aeroHeight + 10f, 0f)).transform);
+        Set(game, "worldCanvas", Node(root.transform, "WorldCanvas").transform);
         GameObject popup = EngineHost.NewPrefab("ScorePopup");
         Set(popup.AddComponent<SkiAdventureUIScorePopup>(), "text", Child<Text>(popup.transform, "Text"));
         Set(game, "scorePopupPrefab", popup);
 
         game.kitManager = AeroKits(root.transform);
-        AddPFX(_world, "SafeImpact_PFX", "Pyramid_CrateSmash_PFX", "Aero_BloodSplatter_PFX");
+        AddPFX(_world, PFX("SafeImpact_PFX"), PFX("Pyramid_CrateSmash_PFX"), PFX("Aero_BloodSplatter_PFX"));
     }
 
     static PlaneLocators PlaneArt(Transform _player, string _name)
     {
-        Transform root = new GameObject(_name).transform;
-        root.SetParent(_player, false);
+        Transform root = Node(_player, _name).transform;
         Rigidbody body = Child<Rigidbody>(root, "Body");
         body.isKinematic = true;
         return new PlaneLocators
         {
-            root = root, propellerTrans = Locator(body.transform, "Propeller", new Vector3(1f, 0f, 0f)), planeRigidbody = body,
-            characterLocatorTrans = Locator(body.transform, "Seat", new Vector3(0f, 0.5f, 0f)),
+            root = root, propellerTrans = Node(body.transform, "Propeller", new Vector3(1f, 0f, 0f)).transform, planeRigidbody = body,
+            characterLocatorTrans = Node(body.transform, "Seat", new Vector3(0f, 0.5f, 0f)).transform,
         };
-    }
-
-    static Transform Locator(Transform _parent, string _name, Vector3 _position)
-    {
-        Transform locator = new GameObject(_name).transform;
-        locator.SetParent(_parent, false);
-        locator.localPosition = _position;
-        return locator;
-    }
-
-    /// <summary>Adds particle prefabs, by name, to the ones PFXManager already has.</summary>
-    static void AddPFX(WorldSpaceMaster _world, params string[] _names)
-    {
-        PFXManager pfx = _world.transform.parent.GetComponentInChildren<PFXManager>(true);
-        FieldInfo field = typeof(PFXManager).GetField("pfxPrefabs", BindingFlags.Instance | BindingFlags.NonPublic);
-        GameObject[] existing = (GameObject[])field.GetValue(pfx) ?? new GameObject[0];
-        field.SetValue(pfx, existing.Concat(_names.Select(n => EngineHost.NewPrefab(n).AddComponent<ParticleSystem>().gameObject)).ToArray());
     }
 
     /// <summary>Kits are this long along x.</summary>
@@ -317,7 +289,7 @@ public static partial class Scene
         KitManager kits = Child<KitManager>(_root, "KitManager");
         Set(kits, "initialKitsToSpawn", 2);
         Set(kits, "kitsToKeepInfront", 2);
-        Set(kits, "kitStart", Locator(kits.transform, "KitStart", new Vector3(-10f, aeroHeight, 0f)));
+        Set(kits, "kitStart", Node(kits.transform, "KitStart", new Vector3(-10f, aeroHeight, 0f)).transform);
         ObstaclePoolManager pool = Child<ObstaclePoolManager>(kits.transform, "ObstaclePool");
         Set(pool, "startingObstacleCount", 2);
         pool.obstaclePrefabs = new[]
@@ -345,11 +317,10 @@ public static partial class Scene
                 (ObstacleType.Aeroplane_WindField, new Vector3(17f, 2f, 0f))),
         };
         // The same kits at every difficulty, each difficulty over its own score range.
-        string[] difficulties = { "veryEasy", "easy", "medium", "hard" };
-        for (int i = 0; i < difficulties.Length; i++)
+        KitRanges(kits);
+        foreach (string field in new[] { "veryEasyKitPrefabs", "easyKitPrefabs", "mediumKitPrefabs", "hardKitPrefabs" })
         {
-            Set(kits, difficulties[i] + "Range", new RangeOfIntegers { Min = i * 200, Max = i == 3 ? int.MaxValue : i * 200 + 199 });
-            Set(kits, difficulties[i] + "KitPrefabs", prefabs);
+            Set(kits, field, prefabs);
         }
         return kits;
     }
@@ -377,8 +348,8 @@ public static partial class Scene
     {
         GameObject prefab = EngineHost.NewPrefab(_name);
         AeroplaneCruiseKit kit = prefab.AddComponent<AeroplaneCruiseKit>();
-        Set(kit, "startPosition", Locator(prefab.transform, "Start", Vector3.zero));
-        Set(kit, "endPosition", Locator(prefab.transform, "End", new Vector3(aeroKitLength, 0f, 0f)));
+        Set(kit, "startPosition", Node(prefab.transform, "Start").transform);
+        Set(kit, "endPosition", Node(prefab.transform, "End", new Vector3(aeroKitLength, 0f, 0f)).transform);
         BoxCollider ground = Child<BoxCollider>(prefab.transform, "Ground");
         ground.gameObject.layer = (int)Layer.Collidable;
         ground.transform.localPosition = new Vector3(aeroKitLength / 2f, -1f, 0f);
@@ -390,14 +361,14 @@ public static partial class Scene
         reached.gameObject.AddComponent<KitReachedNotifier>();
         Set(kit, "obstacleLocators", _obstacles.Select(o =>
         {
-            ObstacleLocator locator = Locator(prefab.transform, o.type.ToString(), o.position).gameObject.AddComponent<ObstacleLocator>();
+            ObstacleLocator locator = Node(prefab.transform, o.type.ToString(), o.position).AddComponent<ObstacleLocator>();
             locator.type = o.type;
             locator.curveData = new MovingObstacleCurveEditorData { movementCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 0f)), curveEvaluationTime = 1f, direction = Vector2.zero };
             locator.windObstacleData = new EditorWindObstacleData { windFacingDirection = Vector2.up, windforce = 10f };
             return locator;
         }).ToArray());
         Set(kit, "pickupLocators", _obstacles.Length == 0 ? new PickupLocator[0] : new[] { 4f, 6f }.Select(x =>
-            Locator(prefab.transform, "Coin", new Vector3(x, 8.5f, 0f)).gameObject.AddComponent<PickupLocator>()).ToArray());
+            Node(prefab.transform, "Coin", new Vector3(x, 8.5f, 0f)).AddComponent<PickupLocator>()).ToArray());
         Fill.All(prefab);
         return prefab;
     }

@@ -14,13 +14,8 @@ public static partial class Scene
 
     static partial void BuildPyramidPart(UIMaster _ui, WorldSpaceMaster _world)
     {
-        GameObject root = new GameObject("PyramidRun");
-        root.SetActive(false);
-        root.transform.SetParent(_world.transform, false);
-        PyramidRunMiniGame game = root.AddComponent<PyramidRunMiniGame>();
-        game.miniGameType = MiniGameType.PyramidRun;
-        game.localisationID = "minigame_pyramidrun";
-        game.highscoreKey = Inventory.CurrencyTypes.PyramidRun_HighScore;
+        PyramidRunMiniGame game = MiniGameRoot<PyramidRunMiniGame>(_world, "PyramidRun", MiniGameType.PyramidRun, "minigame_pyramidrun", Inventory.CurrencyTypes.PyramidRun_HighScore);
+        GameObject root = game.gameObject;
         game.groundLayerMask = 1 << (int)Layer.Ground;
         Set(game, "defaultScoreMultiplier", 10f);
         Set(game, "inputBufferTime", 0.1f);
@@ -41,9 +36,9 @@ public static partial class Scene
         Set(game, "timeScaleCurve", PyramidLine(0f, 0.3f, 1f, 1f));
         Set(game, "shadowScale", new RangeOfFloats { Min = 0.5f, Max = 1f });
         Set(game, "shakes", new[] { new DirectionalCameraShake.ShakeInfo { uniqueID = "PyramidRun", shakeSpeed = 40f, totalShakeTime = 0.3f, ShakeMagnitude = new Vector2(0.2f, 0.3f) } });
-        Set(game, "runningPFXPrefab", PyramidPfx("Pyramid_Running_PFX"));
-        Set(game, "jumpPFXPrefab", PyramidPfx("Pyramid_Jump_PFX"));
-        Set(game, "onFirePFXPrefab", PyramidPfx("Pyramid_OnFire_PFX"));
+        Set(game, "runningPFXPrefab", PFX("Pyramid_Running_PFX"));
+        Set(game, "jumpPFXPrefab", PFX("Pyramid_Jump_PFX"));
+        Set(game, "onFirePFXPrefab", PFX("Pyramid_OnFire_PFX"));
 
         // The runner: a kinematic body on the player layer whose trigger box meets the track; the art goes under PlayerArt.
         Rigidbody player = Child<Rigidbody>(root.transform, "Player");
@@ -52,18 +47,15 @@ public static partial class Scene
         player.gameObject.layer = (int)Layer.Player;
         player.gameObject.AddComponent<PlayerCollisionNotifier>();
         PyramidBox(player.gameObject, new Vector3(0.6f, 1.5f, 0.6f), true);
-        new GameObject("FX_Container").transform.SetParent(player.transform, false);
+        Node(player.transform, "FX_Container");
         game.player = player;
-        game.playerArt = new GameObject("PlayerArt").transform;
-        game.playerArt.SetParent(player.transform, false);
-        Transform shadow = new GameObject("Shadow").transform;
-        shadow.SetParent(root.transform, false);
+        game.playerArt = Node(player.transform, "PlayerArt").transform;
+        Transform shadow = Node(root.transform, "Shadow").transform;
         Child<MeshRenderer>(shadow, "Blob").sharedMaterial = new Material((Shader)null) { name = "Shadow" };
         Set(game, "shadow", shadow);
 
         // The camera rig the game moves, and under it the camera that shakes.
-        Transform rig = new GameObject("CameraRig").transform;
-        rig.SetParent(root.transform, false);
+        Transform rig = Node(root.transform, "CameraRig").transform;
         Camera camera = Child<Camera>(rig, "PyramidCamera");
         Mapper(camera, CameraTypes.PyramidMiniGame);
         DirectionalCameraShake shake = camera.gameObject.AddComponent<DirectionalCameraShake>();
@@ -84,16 +76,11 @@ public static partial class Scene
     {
         PyramidRunKitManager kits = Child<PyramidRunKitManager>(_game.transform, "KitManager");
         _game.kitManager = kits;
-        Transform kitStart = new GameObject("KitStart").transform;
-        kitStart.SetParent(kits.transform, false);
-        kitStart.localPosition = new Vector3(-5f, 0f, 0f);
+        Transform kitStart = Node(kits.transform, "KitStart", new Vector3(-5f, 0f, 0f)).transform;
         Set(kits, "kitStart", kitStart);
         Set(kits, "initialKitsToSpawn", 3);
         Set(kits, "kitsToKeepInfront", 3);
-        Set(kits, "veryEasyRange", new RangeOfIntegers { Min = 0, Max = 199 });
-        Set(kits, "easyRange", new RangeOfIntegers { Min = 200, Max = 399 });
-        Set(kits, "mediumRange", new RangeOfIntegers { Min = 400, Max = 599 });
-        Set(kits, "hardRange", new RangeOfIntegers { Min = 600, Max = int.MaxValue });
+        KitRanges(kits);
 
         ObstaclePoolManager pool = Child<ObstaclePoolManager>(kits.transform, "ObstaclePool");
         kits.obstaclePoolManager = pool;
@@ -133,35 +120,27 @@ public static partial class Scene
     {
         GameObject prefab = EngineHost.NewPrefab("Kit_" + _name);
         Kit kit = prefab.AddComponent<Kit>();
-        Set(kit, "startPosition", PyramidPoint(prefab.transform, "Start", 0f, 0f).transform);
-        Set(kit, "endPosition", PyramidPoint(prefab.transform, "End", pyramidKitLength, 0f).transform);
+        Set(kit, "startPosition", Node(prefab.transform, "Start").transform);
+        Set(kit, "endPosition", Node(prefab.transform, "End", new Vector3(pyramidKitLength, 0f, 0f)).transform);
         foreach ((float from, float to) in _ground)
         {
-            GameObject ground = PyramidPoint(prefab.transform, "Ground", (from + to) / 2f, -1f);
+            GameObject ground = Node(prefab.transform, "Ground", new Vector3((from + to) / 2f, -1f, 0f));
             ground.layer = (int)Layer.Ground;
             PyramidBox(ground, new Vector3(to - from, 1f, 4f), false);
         }
-        GameObject reached = PyramidPoint(prefab.transform, "Reached", 0.5f, -1f);
+        GameObject reached = Node(prefab.transform, "Reached", new Vector3(0.5f, -1f, 0f));
         reached.AddComponent<KitReachedNotifier>();
         PyramidBox(reached, new Vector3(1f, 8f, 4f), true);
         Set(kit, "obstacleLocators", _obstacles.Select(o =>
         {
-            ObstacleLocator locator = PyramidPoint(prefab.transform, o.type.ToString(), o.x, o.y).AddComponent<ObstacleLocator>();
+            ObstacleLocator locator = Node(prefab.transform, o.type.ToString(), new Vector3(o.x, o.y, 0f)).AddComponent<ObstacleLocator>();
             locator.type = o.type;
             return locator;
         }).ToArray());
-        Set(kit, "pickupLocators", _coins.Select(x => PyramidPoint(prefab.transform, "Coin", x, 0.75f).AddComponent<PickupLocator>()).ToArray());
+        Set(kit, "pickupLocators", _coins.Select(x => Node(prefab.transform, "Coin", new Vector3(x, 0.75f, 0f)).AddComponent<PickupLocator>()).ToArray());
         Child<Text>(prefab.transform, "Sign").text = _name;
         Fill.All(prefab);
         return prefab;
-    }
-
-    static GameObject PyramidPoint(Transform _parent, string _name, float _x, float _y)
-    {
-        GameObject go = new GameObject(_name);
-        go.transform.SetParent(_parent, false);
-        go.transform.localPosition = new Vector3(_x, _y, 0f);
-        return go;
     }
 
     /// <summary>A box collider standing on the object's origin.</summary>
@@ -183,7 +162,7 @@ public static partial class Scene
         Obstacle obstacle = prefab.AddComponent<Obstacle>();
         obstacle.type = _type;
         obstacle.cameraToUse = CameraTypes.PyramidMiniGame;
-        GameObject collider = PyramidPoint(prefab.transform, "Collider", 0f, 0f);
+        GameObject collider = Node(prefab.transform, "Collider");
         collider.layer = (int)Layer.Obstacle;
         PyramidBox(collider, _size, true);
         Fill.All(prefab);
@@ -214,13 +193,6 @@ public static partial class Scene
         Set(pickup, "shadowRayMask", (LayerMask)(1 << (int)Layer.Ground));
         PyramidBox(prefab, new Vector3(0.5f, 0.5f, 0.5f), true);
         Fill.All(prefab);
-        return prefab;
-    }
-
-    static GameObject PyramidPfx(string _name)
-    {
-        GameObject prefab = EngineHost.NewPrefab(_name);
-        prefab.AddComponent<ParticleSystem>();
         return prefab;
     }
 

@@ -12,13 +12,8 @@ public static partial class Scene
 
     static partial void BuildSkiPart(UIMaster _ui, WorldSpaceMaster _world)
     {
-        GameObject root = new GameObject("SkiAdventure");
-        root.SetActive(false);
-        root.transform.SetParent(_world.transform, false);
-        SkiAdventureMiniGame game = root.AddComponent<SkiAdventureMiniGame>();
-        game.miniGameType = MiniGameType.SkiAdventure;
-        game.localisationID = "minigame_skiadventure";
-        game.highscoreKey = Inventory.CurrencyTypes.SkiAdventure_Highscore;
+        SkiAdventureMiniGame game = MiniGameRoot<SkiAdventureMiniGame>(_world, "SkiAdventure", MiniGameType.SkiAdventure, "minigame_skiadventure", Inventory.CurrencyTypes.SkiAdventure_Highscore);
+        GameObject root = game.gameObject;
 
         // The camera looks down the slope from behind and above the skier; its screen right is the skier's right (-x).
         Camera camera = Child<Camera>(root.transform, "SkiCamera");
@@ -31,18 +26,15 @@ public static partial class Scene
         Set(game, "inputBufferFrameSkips", 2);
 
         // The skier: a kinematic body on the player layer whose contacts go to the game; it heads down the slope (-z).
-        GameObject player = new GameObject("Player");
-        player.transform.SetParent(root.transform, false);
+        GameObject player = Node(root.transform, "Player");
         player.layer = (int)Layer.Player;
         player.AddComponent<Rigidbody>().isKinematic = true;
         BoxCollider body = player.AddComponent<BoxCollider>();
         body.center = new Vector3(0f, 1f, 0f);
         body.size = new Vector3(0.8f, 1.6f, 0.8f);
         player.AddComponent<PlayerCollisionNotifier>();
-        Transform rotate = new GameObject("Rotate").transform;
-        rotate.SetParent(player.transform, false);
-        game.playerArtContainer = new GameObject("Art").transform;
-        game.playerArtContainer.SetParent(rotate, false);
+        Transform rotate = Node(player.transform, "Rotate").transform;
+        game.playerArtContainer = Node(rotate, "Art").transform;
         Set(game, "player", player.transform);
         Set(game, "rotateObject", rotate);
         Set(game, "defaultEulerRotation", new Vector3(0f, 180f, 0f));
@@ -56,8 +48,7 @@ public static partial class Scene
         Set(game, "skiPrefab", EngineHost.NewPrefab("Ski"));
 
         // The ground on layer 13 under the skier, where blood lands; the mountain behind.
-        GameObject ground = new GameObject("Ground");
-        ground.transform.SetParent(root.transform, false);
+        GameObject ground = Node(root.transform, "Ground");
         ground.layer = (int)Layer.Ground;
         BoxCollider groundBox = ground.AddComponent<BoxCollider>();
         groundBox.center = new Vector3(0f, -0.5f, 0f);
@@ -97,9 +88,7 @@ public static partial class Scene
     {
         SkiAdventureKitManager kits = Child<SkiAdventureKitManager>(_game.transform, "Kits");
         _game.kitManager = kits;
-        Transform kitStart = new GameObject("KitStart").transform;
-        kitStart.SetParent(kits.transform, false);
-        kitStart.position = new Vector3(0f, 0f, 5f);
+        Transform kitStart = Node(kits.transform, "KitStart", new Vector3(0f, 0f, 5f)).transform;
         Set(kits, "kitStart", kitStart);
         Set(kits, "initialKitsToSpawn", 3);
         Set(kits, "kitsToKeepBehind", 1);
@@ -156,11 +145,8 @@ public static partial class Scene
         GameObject prefab = EngineHost.NewPrefab(_name);
         prefab.layer = (int)Layer.ObstacleTrigger;
         T kit = prefab.AddComponent<T>();
-        Transform start = new GameObject("Start").transform;
-        start.SetParent(prefab.transform, false);
-        Transform end = new GameObject("End").transform;
-        end.SetParent(prefab.transform, false);
-        end.localPosition = new Vector3(0f, 0f, -skiKitLength);
+        Transform start = Node(prefab.transform, "Start").transform;
+        Transform end = Node(prefab.transform, "End", new Vector3(0f, 0f, -skiKitLength)).transform;
         Set(kit, "startPosition", start);
         Set(kit, "endPosition", end);
 
@@ -173,10 +159,8 @@ public static partial class Scene
             kit.flagLocators = new[] { gate };
         }
 
-        GameObject reached = new GameObject("Reached");
+        GameObject reached = Node(prefab.transform, "Reached", new Vector3(0f, 1f, -1f));
         reached.layer = (int)Layer.ObstacleTrigger;
-        reached.transform.SetParent(prefab.transform, false);
-        reached.transform.localPosition = new Vector3(0f, 1f, -1f);
         BoxCollider box = reached.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.size = new Vector3(40f, 4f, 1f);
@@ -224,13 +208,11 @@ public static partial class Scene
         SkiAdventureFlags flags = prefab.AddComponent<SkiAdventureFlags>();
         foreach (string flag in new[] { "leftFlag", "rightFlag" })
         {
-            Transform art = new GameObject(char.ToUpper(flag[0]) + flag.Substring(1)).transform;
-            art.SetParent(prefab.transform, false);
+            Transform art = Node(prefab.transform, char.ToUpper(flag[0]) + flag.Substring(1)).transform;
             Set(flags, flag, art);
         }
-        GameObject trigger = new GameObject("Trigger");
+        GameObject trigger = Node(prefab.transform, "Trigger");
         trigger.layer = (int)Layer.ObstacleTrigger;
-        trigger.transform.SetParent(prefab.transform, false);
         BoxCollider box = trigger.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.center = new Vector3(0f, 1f, 0f);

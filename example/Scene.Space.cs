@@ -2,7 +2,6 @@
 // and the rope, the kits with their debris, rockets, UFO, black hole, vortex, TV and coins, and what it loads by path
 // (each character's "_Space" art) or by name (its PFX).
 using System.Linq;
-using System.Reflection;
 using StandIn;
 using UnityEngine;
 
@@ -17,28 +16,23 @@ public static partial class Scene
 
     static partial void BuildSpacePart(UIMaster _ui, WorldSpaceMaster _world)
     {
-        GameObject root = new GameObject("SpaceDriftMiniGame");
-        root.transform.SetParent(_world.transform, false);
+        SpaceDriftMiniGame game = MiniGameRoot<SpaceDriftMiniGame>(_world, "SpaceDriftMiniGame", MiniGameType.SpaceDrift, "minigame_spacedrift", Inventory.CurrencyTypes.SpaceDrift_HighScore);
+        GameObject root = game.gameObject;
         root.transform.position = spaceOrigin;
-        root.SetActive(false);
-        SpaceDriftMiniGame game = root.AddComponent<SpaceDriftMiniGame>();
         AdditiveScreenShake shake = root.AddComponent<AdditiveScreenShake>();
-        game.miniGameType = MiniGameType.SpaceDrift;
-        game.localisationID = "minigame_spacedrift";
-        game.highscoreKey = Inventory.CurrencyTypes.SpaceDrift_HighScore;
         Set(game, "defaultScoreMultiplier", 10f);
         Set(game, "inputBufferTime", 0.2f);
         Set(game, "inputBufferFrameSkips", 3);
 
         // The camera looks down +z at the game's plane from 10 units; its mover scrolls up, the camera itself shakes.
-        Transform mover = SpaceNode(root.transform, "CameraMover", new Vector3(0f, 0f, -10f));
+        Transform mover = Node(root.transform, "CameraMover", new Vector3(0f, 0f, -10f)).transform;
         Camera camera = Child<Camera>(mover, "SpaceDriftCamera");
         Mapper(camera, CameraTypes.SpaceDriftMiniGame);
         Set(shake, "shakeTransform", camera.transform);
         Set(game, "mainGameCamera", camera);
         Set(game, "cameraToUse", CameraTypes.SpaceDriftMiniGame);
         Set(game, "cameraTransformToMove", mover);
-        Set(game, "initialCameraPos", SpaceNode(root.transform, "InitialCameraPos", mover.localPosition));
+        Set(game, "initialCameraPos", Node(root.transform, "InitialCameraPos", mover.localPosition).transform);
         Set(game, "cameraDifficulty", new[] { new SpaceDriftMiniGame.CameraDifficultyIncrease { score = 0, cameraScrollSpeed = 1f } });
 
         // The astronaut: the body that flies, with the art container the character's "_Space" art goes in.
@@ -51,9 +45,9 @@ public static partial class Scene
         body.height = 1.5f;
         Set(game, "playerRigibody", player.GetComponent<Rigidbody>());
         Set(game, "capsuleCollider", body);
-        game.artContainer = SpaceNode(player.transform, "ArtContainer", Vector3.zero);
-        Set(game, "stunPFXPos", SpaceNode(player.transform, "StunPFXPos", Vector3.up));
-        Set(game, "initialPlayerPos", SpaceNode(root.transform, "InitialPlayerPos", new Vector3(0f, -3f, 0f)));
+        game.artContainer = Node(player.transform, "ArtContainer").transform;
+        Set(game, "stunPFXPos", Node(player.transform, "StunPFXPos", Vector3.up).transform);
+        Set(game, "initialPlayerPos", Node(root.transform, "InitialPlayerPos", new Vector3(0f, -3f, 0f)).transform);
         Set(game, "maxOffsetFromPlayer", 1.5f);
         Set(game, "onHitShake", SpaceShake("Hit", 0.2f, 0.1f));
         Set(game, "helmetOffMinShake", SpaceShake("HelmetOff", 0.5f, 0.02f));
@@ -70,26 +64,18 @@ public static partial class Scene
         SpaceDriftHelmet loose = helmet.AddComponent<SpaceDriftHelmet>();
         Set(loose, "helmetRigidbody", helmetBody);
         Set(loose, "sphereCollider", helmet.GetComponent<SphereCollider>());
-        Set(loose, "helmetArt", SpaceNode(helmet.transform, "HelmetArt", Vector3.zero).gameObject);
-        Set(loose, "bungleHelmetArt", SpaceNode(helmet.transform, "BungleHelmetArt", Vector3.zero).gameObject);
+        Set(loose, "helmetArt", Node(helmet.transform, "HelmetArt"));
+        Set(loose, "bungleHelmetArt", Node(helmet.transform, "BungleHelmetArt"));
         Set(game, "helmet", loose);
 
         SpaceDriftRope rope = Child<SpaceDriftRope>(root.transform, "Rope");
-        Set(rope, "anchor", SpaceNode(player.transform, "RopeAnchor", Vector3.down * 0.5f));
+        Set(rope, "anchor", Node(player.transform, "RopeAnchor", Vector3.down * 0.5f).transform);
         Set(rope, "lineRenderer", Child<LineRenderer>(rope.transform, "Line"));
         Set(game, "spaceDriftRope", rope);
 
         game.kitManager = SpaceKits(root.transform);
-        SpacePFX(_world.transform.parent.GetComponentInChildren<PFXManager>(true), "SpaceDrift_Stuned_PFX", "SpaceDrift_Collision_PFX", "Bungle_Explode_PFX");
+        AddPFX(_world, PFX("SpaceDrift_Stuned_PFX"), PFX("SpaceDrift_Collision_PFX"), PFX("Bungle_Explode_PFX"));
         SpaceCharacters();
-    }
-
-    static Transform SpaceNode(Transform _parent, string _name, Vector3 _localPosition)
-    {
-        Transform node = new GameObject(_name).transform;
-        node.SetParent(_parent, false);
-        node.localPosition = _localPosition;
-        return node;
     }
 
     static AdditiveScreenShake.ShakeInfo SpaceShake(string _id, float _time, float _magnitude)
@@ -107,7 +93,7 @@ public static partial class Scene
         Set(kits, "initialKitsToSpawn", 2);
         Set(kits, "kitsToKeepBehind", 1);
         Set(kits, "kitsToKeepInfront", 3);
-        Set(kits, "kitStart", SpaceNode(_root, "KitStart", new Vector3(0f, -4f, 0f)));
+        Set(kits, "kitStart", Node(_root, "KitStart", new Vector3(0f, -4f, 0f)).transform);
 
         ObstaclePoolManager pool = Child<ObstaclePoolManager>(kits.transform, "ObstaclePool");
         pool.recycleObstaclesOnKitDespawn = false;
@@ -121,10 +107,7 @@ public static partial class Scene
         kits.coinPrefab = SpaceCoin();
 
         // Bands do not overlap, so the kit a score gets is known: 10 points a unit of height.
-        Set(kits, "veryEasyRange", new RangeOfIntegers { Min = 0, Max = 199 });
-        Set(kits, "easyRange", new RangeOfIntegers { Min = 200, Max = 399 });
-        Set(kits, "mediumRange", new RangeOfIntegers { Min = 400, Max = 599 });
-        Set(kits, "hardRange", new RangeOfIntegers { Min = 600, Max = int.MaxValue });
+        KitRanges(kits);
         Set(kits, "startKitPrefab", SpaceKit("Space_Start", (ObstacleType.SpaceDrift_Debris, 2f, 6f)));
         Set(kits, "veryEasyKitPrefabs", new[] { SpaceKit("Space_VeryEasy", (ObstacleType.SpaceDrift_TV, -1.5f, 3f), (ObstacleType.SpaceDrift_Vortex, 1.5f, 7f)) });
         Set(kits, "easyKitPrefabs", new[] { SpaceKit("Space_Easy", (ObstacleType.SpaceDrift_Rocket, -2f, 2f), (ObstacleType.SpaceDrift_Debris, 1.5f, 6f)) });
@@ -138,19 +121,19 @@ public static partial class Scene
     {
         GameObject prefab = EngineHost.NewPrefab(_name);
         Kit kit = prefab.AddComponent<Kit>();
-        Set(kit, "startPosition", SpaceNode(prefab.transform, "Start", Vector3.zero));
-        Set(kit, "endPosition", SpaceNode(prefab.transform, "End", Vector3.up * spaceKitHeight));
-        BoxCollider reached = SpaceNode(prefab.transform, "Reached", Vector3.up).gameObject.AddComponent<BoxCollider>();
+        Set(kit, "startPosition", Node(prefab.transform, "Start").transform);
+        Set(kit, "endPosition", Node(prefab.transform, "End", Vector3.up * spaceKitHeight).transform);
+        BoxCollider reached = Node(prefab.transform, "Reached", Vector3.up).AddComponent<BoxCollider>();
         reached.isTrigger = true;
         reached.size = new Vector3(20f, 0.5f, 10f);
         reached.gameObject.AddComponent<KitReachedNotifier>();
         Set(kit, "obstacleLocators", _obstacles.Select(o =>
         {
-            ObstacleLocator locator = SpaceNode(prefab.transform, o.type.ToString(), new Vector3(o.x, o.y, 0f)).gameObject.AddComponent<ObstacleLocator>();
+            ObstacleLocator locator = Node(prefab.transform, o.type.ToString(), new Vector3(o.x, o.y, 0f)).AddComponent<ObstacleLocator>();
             locator.type = o.type;
             return locator;
         }).ToArray());
-        Set(kit, "pickupLocators", new[] { 2f, 4f }.Select(y => SpaceNode(prefab.transform, "Coin", new Vector3(0f, y, 0f)).gameObject.AddComponent<PickupLocator>()).ToArray());
+        Set(kit, "pickupLocators", new[] { 2f, 4f }.Select(y => Node(prefab.transform, "Coin", new Vector3(0f, y, 0f)).AddComponent<PickupLocator>()).ToArray());
         Fill.All(prefab);
         return prefab;
     }
@@ -195,13 +178,13 @@ public static partial class Scene
     static Obstacle SpaceRocket()
     {
         GameObject prefab = EngineHost.NewPrefab(ObstacleType.SpaceDrift_Rocket.ToString());
-        GameObject rocket = SpaceNode(prefab.transform, "Rocket", Vector3.zero).gameObject;
+        GameObject rocket = Node(prefab.transform, "Rocket");
         rocket.layer = (int)Layer.Obstacle;
         rocket.AddComponent<BoxCollider>().size = new Vector3(0.5f, 1.5f, 1f);
         RocketObstacle obstacle = prefab.AddComponent<RocketObstacle>();
         obstacle.type = ObstacleType.SpaceDrift_Rocket;
         Set(obstacle, "moveAbleObject", rocket.transform);
-        Set(obstacle, "endLocator", SpaceNode(prefab.transform, "End", new Vector3(4f, 6f, 0f)));
+        Set(obstacle, "endLocator", Node(prefab.transform, "End", new Vector3(4f, 6f, 0f)).transform);
         Set(obstacle, "traversalTime", 2f);
         Set(obstacle, "intervalTime", 1f);
         Fill.All(prefab);
@@ -242,14 +225,6 @@ public static partial class Scene
         return vortex;
     }
 
-    /// <summary>PFX prefabs that PFXManager spawns by name, added to the ones it already holds.</summary>
-    static void SpacePFX(PFXManager _pfx, params string[] _names)
-    {
-        GameObject[] held = (GameObject[])typeof(PFXManager).GetField("pfxPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_pfx) ?? new GameObject[0];
-        GameObject[] added = _names.Where(n => !held.Any(p => p.name == n)).Select(n => EngineHost.NewPrefab(n).AddComponent<ParticleSystem>().gameObject).ToArray();
-        Set(_pfx, "pfxPrefabs", held.Concat(added).ToArray());
-    }
-
     /// <summary>
     /// Characters/Prefabs/{id}/{prefab}_Space: the animator, the art with the head, the worn helmet and its locator,
     /// the helmet PFX and, at the locator, the head explosion.
@@ -261,12 +236,12 @@ public static partial class Scene
             GameObject prefab = EngineHost.NewPrefab(row[1] + "_Space");
             SpaceDriftCharacterArt art = prefab.AddComponent<SpaceDriftCharacterArt>();
             art.animator = prefab.AddComponent<Animator>();
-            Transform drawn = SpaceNode(prefab.transform, "Art", Vector3.zero);
-            Transform head = SpaceNode(drawn, "Head", Vector3.up * 0.5f);
-            art.helmetLocator = SpaceNode(head, "HelmetLocator", Vector3.up * 0.1f);
+            Transform drawn = Node(prefab.transform, "Art").transform;
+            Transform head = Node(drawn, "Head", Vector3.up * 0.5f).transform;
+            art.helmetLocator = Node(head, "HelmetLocator", Vector3.up * 0.1f).transform;
             Set(art, "art", drawn.gameObject);
             Set(art, "head", head.gameObject);
-            Set(art, "helmet", SpaceNode(head, "Helmet", Vector3.zero).gameObject);
+            Set(art, "helmet", Node(head, "Helmet"));
             Set(art, "helmetPFX", Child<ParticleSystem>(drawn, "HelmetPFX"));
             Set(art, "headExplosionPFX", Child<ParticleSystem>(art.helmetLocator, "HeadExplosionPFX"));
             EngineHost.RegisterPrefab("Characters/Prefabs/" + row[0] + "/" + row[1] + "_Space", prefab);

@@ -20,9 +20,9 @@ public static partial class Scene
         UIStore store = canvas.Find("Store").GetComponent<UIStore>();
         BuildStore(store, panels);
         UICurrency currency = canvas.GetComponentInChildren<UICurrency>(true);
-        Set(currency, "currencyPlusBtn", StoreButton(currency.transform, "Plus", currency.Switch).gameObject);
+        Set(currency, "currencyPlusBtn", UIButton(currency.transform, "Plus", currency.Switch).gameObject);
         UIStoreNotifier opener = store.gameObject.AddComponent<UIStoreNotifier>();
-        Set(_ui.UIMap, "shopButton", StoreButton(_ui.UIMap.transform, "Shop", opener.OpenGiftsPage, () => panels.SwitchToScreen(PanelID.Map, PanelID.Store)).gameObject);
+        Set(_ui.UIMap, "shopButton", UIButton(_ui.UIMap.transform, "Shop", opener.OpenGiftsPage, () => panels.SwitchToScreen(PanelID.Map, PanelID.Store)).gameObject);
         BuildOfferAndRateMe(popups);
         BuildGameTutorials(canvas.Find("Tutorials").GetComponent<UIGameTutorials>(), canvas, panels);
         BuildDebugMenu(canvas);
@@ -37,23 +37,10 @@ public static partial class Scene
         BuildTutorialPointers(_ui, canvas.GetComponentInChildren<FTUEManager>(true));
     }
 
-    static Button StoreButton(Transform _parent, string _name, params UnityAction[] _listeners)
-    {
-        Button button = Child<Button>(_parent, _name);
-        button.gameObject.AddComponent<RectTransform>();
-        foreach (UnityAction listener in _listeners)
-        {
-            button.onClick.AddListener(listener);
-        }
-        return button;
-    }
-
     /// <summary>A purchase or restore button: the DynamicButton that IAPButtonExtended requires, with its product's texts.</summary>
     static IAPButtonExtended ProductButton(Transform _parent, string _name, string _productId, IAPButtonExtended.ButtonType _type = IAPButtonExtended.ButtonType.Purchase)
     {
-        GameObject go = new GameObject(_name);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(_parent, false);
+        GameObject go = Node(_parent, _name, _ui: true);
         IAPButtonExtended button = go.AddComponent<IAPButtonExtended>();
         button.productId = _productId;
         button.buttonType = _type;
@@ -76,15 +63,15 @@ public static partial class Scene
         EngineHost.AddAnimationEvent(tabs, "1", "EnableGifts");
         EngineHost.AddAnimationEvent(tabs, "2", "EnableCoins");
         Animator content = Child<Animator>(store, "Content");
-        GameObject coinsPage = UIObject(store, "Coins");
-        GameObject giftsPage = store.Find("Gifts") != null ? store.Find("Gifts").gameObject : UIObject(store, "Gifts");
+        GameObject coinsPage = Node(store, "Coins", _ui: true);
+        GameObject giftsPage = store.Find("Gifts") != null ? store.Find("Gifts").gameObject : Node(store, "Gifts", _ui: true);
         giftsPage.SetActive(false);
         Set(_store, "tabsAnimator", tabs);
         Set(_store, "baseContentAnimator", content);
         Set(_store, "iapBase", coinsPage);
         Set(_store, "giftsBase", giftsPage);
-        Set(_store, "coinsButton", StoreButton(tabs.transform, "CoinsTab", () => tabs.SetTrigger("1"), () => content.SetTrigger("Coins"), () => coinsPage.SetActive(true), () => giftsPage.SetActive(false)));
-        Set(_store, "giftsButton", StoreButton(tabs.transform, "GiftsTab", () => tabs.SetTrigger("2"), () => content.SetTrigger("Gifts"), () => coinsPage.SetActive(false), () => giftsPage.SetActive(true)));
+        Set(_store, "coinsButton", UIButton(tabs.transform, "CoinsTab", () => tabs.SetTrigger("1"), () => content.SetTrigger("Coins"), () => coinsPage.SetActive(true), () => giftsPage.SetActive(false)));
+        Set(_store, "giftsButton", UIButton(tabs.transform, "GiftsTab", () => tabs.SetTrigger("2"), () => content.SetTrigger("Gifts"), () => coinsPage.SetActive(false), () => giftsPage.SetActive(true)));
 
         for (int i = 1; i <= 4; i++)
         {
@@ -102,9 +89,9 @@ public static partial class Scene
         foreach (string product in new[] { "noads", "doublexp" })
         {
             UIStoreIAPNonConsumableButton entry = Child<UIStoreIAPNonConsumableButton>(coinsPage.transform, product);
-            GameObject notPurchased = UIObject(entry.transform, "NotPurchased");
+            GameObject notPurchased = Node(entry.transform, "NotPurchased", _ui: true);
             ProductButton(notPurchased.transform, "Buy", product);
-            GameObject purchased = UIObject(entry.transform, "Purchased");
+            GameObject purchased = Node(entry.transform, "Purchased", _ui: true);
             Child<Text>(purchased.transform, "Label").text = "Purchased";
             Set(entry, "iAPKey", product);
             Set(entry, "notPurchased", notPurchased);
@@ -112,15 +99,15 @@ public static partial class Scene
         }
         ProductButton(coinsPage.transform, "Restore", "", IAPButtonExtended.ButtonType.Restore);
 
-        Set(_store, "fppButton", StoreButton(store, "FPP", _store.FPPPressed).gameObject);
-        StoreButton(store, "Back", _panels.NavigateBack);
+        Set(_store, "fppButton", UIButton(store, "FPP", _store.FPPPressed).gameObject);
+        UIButton(store, "Back", _panels.NavigateBack);
 
-        GameObject popup = UIObject(store, "StorePopup", false);
+        GameObject popup = Node(store, "StorePopup", _active: false, _ui: true);
         Set(_store, "storePopup", popup);
         Set(_store, "storePopupAnimator", popup.AddComponent<Animator>());
         Set(_store, "popupDescription", Child<Text>(popup.transform, "Description"));
-        StoreButton(popup.transform, "Confirm", _store.ConfirmPopup, () => popup.SetActive(false));
-        Set(_store, "popupCancelButton", StoreButton(popup.transform, "Cancel", _store.CancelPopup, () => popup.SetActive(false)).gameObject);
+        UIButton(popup.transform, "Confirm", _store.ConfirmPopup, () => popup.SetActive(false));
+        Set(_store, "popupCancelButton", UIButton(popup.transform, "Cancel", _store.CancelPopup, () => popup.SetActive(false)).gameObject);
     }
 
     /// <summary>
@@ -137,11 +124,11 @@ public static partial class Scene
         Set(rateMe, "AndroidBundleID", Application.identifier);
         Transform enjoying = _popups.transform.Find(PopupWindowContainer.PopupIDs.AreYouEnjoyingPopup.ToString());
         enjoying.Find("Confirm").GetComponent<Button>().onClick.AddListener(() => rateMe.AreYouEnjoyingResponse(true));
-        StoreButton(enjoying, "No", () => rateMe.AreYouEnjoyingResponse(false), _popups.OnCancel);
+        UIButton(enjoying, "No", () => rateMe.AreYouEnjoyingResponse(false), _popups.OnCancel);
         Transform rate = _popups.transform.Find(PopupWindowContainer.PopupIDs.RateUsPopup.ToString());
         rate.Find("Confirm").GetComponent<Button>().onClick.AddListener(() => rateMe.WouldYouLikeToRateUsResponse((int)UIRateMe.RateUsResponse.Yes));
-        StoreButton(rate, "No", () => rateMe.WouldYouLikeToRateUsResponse((int)UIRateMe.RateUsResponse.No), _popups.OnCancel);
-        StoreButton(rate, "Later", () => rateMe.WouldYouLikeToRateUsResponse((int)UIRateMe.RateUsResponse.Later), _popups.OnCancel);
+        UIButton(rate, "No", () => rateMe.WouldYouLikeToRateUsResponse((int)UIRateMe.RateUsResponse.No), _popups.OnCancel);
+        UIButton(rate, "Later", () => rateMe.WouldYouLikeToRateUsResponse((int)UIRateMe.RateUsResponse.Later), _popups.OnCancel);
     }
 
     /// <summary>
@@ -155,11 +142,11 @@ public static partial class Scene
         UIGameTutorials.PanelMapper[] mappers = new UIGameTutorials.PanelMapper[games.Length];
         for (int i = 0; i < games.Length; i++)
         {
-            GameObject panel = UIObject(_tutorials.transform, games[i].ToString(), false);
+            GameObject panel = Node(_tutorials.transform, games[i].ToString(), _active: false, _ui: true);
             Child<Text>(panel.transform, "Text").text = "How to play " + games[i];
-            StoreButton(panel.transform, "Close", () => _panels.DisableScreen(PanelID.Tutorials));
+            UIButton(panel.transform, "Close", () => _panels.DisableScreen(PanelID.Tutorials));
             mappers[i] = new UIGameTutorials.PanelMapper { miniGame = games[i], panel = panel };
-            UIShowGameTutorial show = StoreButton(select, games[i] + "_HowToPlay").gameObject.AddComponent<UIShowGameTutorial>();
+            UIShowGameTutorial show = UIButton(select, games[i] + "_HowToPlay").gameObject.AddComponent<UIShowGameTutorial>();
             Set(show, "miniGameType", games[i]);
             show.GetComponent<Button>().onClick.AddListener(show.Show);
         }
@@ -171,9 +158,9 @@ public static partial class Scene
     {
         UIDebugMenu menu = Child<UIDebugMenu>(_canvas, "DebugMenu");
         menu.gameObject.AddComponent<RectTransform>();
-        GameObject panel = UIObject(menu.transform, "Panel", false);
+        GameObject panel = Node(menu.transform, "Panel", _active: false, _ui: true);
         Set(menu, "panels", new[] { panel });
-        StoreButton(menu.transform, "Toggle", menu.ToggleDebugPanel);
+        UIButton(menu.transform, "Toggle", menu.ToggleDebugPanel);
         (string name, UnityAction action)[] cheats =
         {
             ("AddTokens", menu.AddTokens), ("UnlockAllCharacters", menu.UnlockAllCharacters), ("UnlockAllCosmetics", menu.UnlockAllCosmetics),
@@ -184,7 +171,7 @@ public static partial class Scene
         };
         foreach ((string name, UnityAction action) in cheats)
         {
-            StoreButton(panel.transform, name, action);
+            UIButton(panel.transform, name, action);
         }
     }
 
@@ -231,7 +218,7 @@ public static partial class Scene
         GameObject go = field.GetValue(_owner) as GameObject;
         if (go == null)
         {
-            go = UIObject(_owner.transform, _field);
+            go = Node(_owner.transform, _field, _ui: true);
             field.SetValue(_owner, go);
         }
         return go;

@@ -32,10 +32,7 @@ public static partial class Scene
         Set(ui, "panelManager", panelManager);
         foreach ((PanelID id, Type screen) in panels)
         {
-            GameObject panel = new GameObject(id.ToString());
-            panel.AddComponent<RectTransform>();
-            panel.transform.SetParent(canvasRect, false);
-            panel.SetActive(false);
+            GameObject panel = Node(canvasRect, id.ToString(), _active: false, _ui: true);
             if (screen != null)
             {
                 SetScreen(ui, panel.AddComponent(screen));
@@ -44,18 +41,11 @@ public static partial class Scene
         GameObject map = canvasRect.Find("Map").gameObject;
         foreach (Type part in mapParts)
         {
-            GameObject go = new GameObject(part.Name);
-            go.AddComponent<RectTransform>();
-            go.transform.SetParent(map.transform, false);
-            go.SetActive(false);
-            SetScreen(ui, go.AddComponent(part));
+            SetScreen(ui, Node(map.transform, part.Name, _active: false, _ui: true).AddComponent(part));
         }
         foreach (Type always in new[] { typeof(UICurrency), typeof(UIScreenFlash), typeof(UIVignette), typeof(UIWarningObject) })
         {
-            GameObject go = new GameObject(always.Name);
-            go.AddComponent<RectTransform>();
-            go.transform.SetParent(canvasRect, false);
-            SetScreen(ui, go.AddComponent(always));
+            SetScreen(ui, Node(canvasRect, always.Name, _ui: true).AddComponent(always));
         }
         BuildPopups(ui.GetComponentInChildren<PopupWindowUI>(true));
         BuildTutorial(ui.GetComponentInChildren<FTUEManager>(true));

@@ -26,8 +26,7 @@ public static partial class Scene
 
         MapManager mapManager = Child<MapManager>(world.transform, "MapManager");
         Set(world, "mapManager", mapManager);
-        Transform mapContainer = new GameObject("Maps").transform;
-        mapContainer.SetParent(mapManager.transform, false);
+        Transform mapContainer = Node(mapManager.transform, "Maps").transform;
         Set(mapManager, "mapContainer", mapContainer);
         Set(mapManager, "defaultMap", MapType.Dumbville);
         Set(mapManager, "mapItemLayerMask", (LayerMask)(1 << LayerMask.NameToLayer("MapItem")));
@@ -37,8 +36,7 @@ public static partial class Scene
         // to z 0. PinchZoom moves the rig and zooms the child camera's field of view; the camera looks at the map from
         // in front, and the pan limits reach a little past what it sees at full zoom-out.
         PinchZoom pinchZoom = Child<PinchZoom>(world.transform, "PinchZoom");
-        Transform rotation = new GameObject("Rotation").transform;
-        rotation.SetParent(pinchZoom.transform, false);
+        Transform rotation = Node(pinchZoom.transform, "Rotation").transform;
         Camera mapCamera = Child<Camera>(rotation, "MapCamera");
         mapCamera.transform.localPosition = new Vector3(0f, 0f, -cameraDistance);
         mapCamera.fieldOfView = pinchZoom.maxZoom;
@@ -91,9 +89,7 @@ public static partial class Scene
 
     static void BuildBuilding(Transform _map, Type _type, string _id, bool _hasCharacter, int _index)
     {
-        GameObject go = new GameObject(_id);
-        go.transform.SetParent(_map, false);
-        go.transform.localPosition = new Vector3((_index % 3 - 1) * buildingSpacing, (1 - _index / 3) * buildingSpacing, 0f);
+        GameObject go = Node(_map, _id, new Vector3((_index % 3 - 1) * buildingSpacing, (1 - _index / 3) * buildingSpacing, 0f));
         go.layer = LayerMask.NameToLayer("MapItem");
         go.AddComponent<BoxCollider>().size = new Vector3(6f, 6f, 6f);
         go.AddComponent<Animator>();
@@ -101,10 +97,8 @@ public static partial class Scene
         item.id = _id;
         if (_hasCharacter)
         {
-            item.characterSpawnLocation = new GameObject("CharacterSpawnLocation").transform;
-            item.characterSpawnLocation.SetParent(go.transform, false);
-            item.characterContainer = new GameObject("CharacterContainer").transform;
-            item.characterContainer.SetParent(go.transform, false);
+            item.characterSpawnLocation = Node(go.transform, "CharacterSpawnLocation").transform;
+            item.characterContainer = Node(go.transform, "CharacterContainer").transform;
         }
         foreach (string state in new[] { "_Demolished", "_Built" })
         {

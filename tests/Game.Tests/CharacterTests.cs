@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -11,7 +9,6 @@ using Xunit;
 /// <summary>Chests, the collection, the free character, achievements, lives and the hospital, the character choice; from saves past the tutorial.</summary>
 public class CharacterTests
 {
-    const string Tokens = "Inventory_Inventory+Collection`1[Inventory+CurrencyTypes]_Tokens";
     const string FirstTile = "ManagersMaster/UIMaster/Canvas/Map/UICollections/Equip/Items/CosmeticItem(Clone)";
     static readonly (string, string) planeGoalSeen = ("ach_score_aero_1", "{\"achievementState\":\"Achieved\",\"savedScore\":3}");
     static readonly string[] toStart = { "frames 5", "click Map/MiniGames", "click UIMiniGameSelect/AeroplaneCruise", "frames 3", "show UIMiniGameStart" };
@@ -20,20 +17,7 @@ public class CharacterTests
     /// <summary>A save whose tutorial is complete, with these tokens and saved strings; Numpty is the current character.</summary>
     static string Save(int _tokens, params (string key, string value)[] _strings)
     {
-        JsonObject ints = new JsonObject { ["FTUECompleted"] = 1, [Tokens] = _tokens };
-        foreach (ITuple screen in (Array)typeof(Scene).GetField("tutorial", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
-        {
-            ints["FTUEShown_" + screen[0]] = 1;
-            ints["FTUEChapterComplete_" + Regex.Replace((string)screen[0], "_Start$", "")] = 1;
-        }
-        JsonObject strings = new JsonObject { ["CurrentCharacterID"] = "Numpty" };
-        foreach ((string key, string value) in _strings)
-        {
-            strings[key] = value;
-        }
-        string prefs = GameRun.NewPrefsFile();
-        File.WriteAllText(prefs, new JsonObject { ["ints"] = ints, ["floats"] = new JsonObject(), ["strings"] = strings }.ToJsonString());
-        return prefs;
+        return GameRun.Prefs(GameRun.TutorialDone().Append((GameRun.Tokens, _tokens)), _strings.Prepend(("CurrentCharacterID", "Numpty")).ToArray());
     }
 
     /// <summary>Owned characters as saved: id, costume, deaths, sent to hospital now, long ago or (null) never.</summary>

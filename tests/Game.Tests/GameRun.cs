@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -12,6 +17,9 @@ using Xunit;
 /// </summary>
 public sealed class GameRun : IDisposable
 {
+    /// <summary>The save key of the player's tokens.</summary>
+    public const string Tokens = "Inventory_Inventory+Collection`1[Inventory+CurrencyTypes]_Tokens";
+
     sealed class Isolated : AssemblyLoadContext
     {
         public Isolated() : base(true) { }
@@ -44,6 +52,44 @@ public sealed class GameRun : IDisposable
         string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
         return Path.Combine(folder, "PlayerPrefs.txt");
+    }
+
+    /// <summary>A new PlayerPrefs file holding these ints and strings, in the stand-in's format.</summary>
+    public static string Prefs(IEnumerable<(string key, int value)> _ints, params (string key, string value)[] _strings)
+    {
+        JsonObject ints = new JsonObject(), strings = new JsonObject();
+        foreach ((string key, int value) in _ints)
+        {
+            ints[key] = value;
+        }
+        foreach ((string key, string value) in _strings)
+        {
+            strings[key] = value;
+        }
+        string prefs = NewPrefsFile();
+        File.WriteAllText(prefs, new JsonObject { ["ints"] = ints, ["floats"] = new JsonObject(), ["strings"] = strings }.ToJsonString());
+        return prefs;
+    }
+
+    /// <summary>The given tutorial screens (none: all of the scene's, and the tutorial completed) shown and their chapters (key without "_Start") complete, as FTUEManager saves them.</summary>
+    public static IEnumerable<(string, int)> TutorialDone(params string[] _screens)
+    {
+        if (_screens.Length == 0)
+        {
+            _screens = ((Array)typeof(Scene).GetField("tutorial", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Cast<ITuple>().Select(s => (string)s[0]).ToArray();
+            yield return ("FTUECompleted", 1);
+        }
+        foreach (string key in _screens)
+        {
+            yield return ("FTUEShown_" + key, 1);
+            yield return ("FTUEChapterComplete_" + Regex.Replace(key, "_Start$", ""), 1);
+        }
+    }
+
+    /// <summary>The last number shown after the label.</summary>
+    public static int Number(string _shown, string _label)
+    {
+        return int.Parse(Regex.Matches(_shown, Regex.Escape(_label) + ": (-?\\d+)").Last().Groups[1].Value);
     }
 
     /// <summary>Runs the command lines and gives what they printed.</summary>

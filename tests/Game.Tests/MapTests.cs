@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -17,7 +15,6 @@ public class MapTests
     // ground just above a selected building, which the camera has zoomed in on.
     const string Station = "tap 159 1153", Hospital = "tap 472 1153", Bakery = "tap 786 1153", Diner = "tap 159 840", Bank = "tap 472 840", Gym = "tap 786 840";
     const string BesideSelected = "tap 472 1240";
-    const string Tokens = "Inventory_Inventory+Collection`1[Inventory+CurrencyTypes]_Tokens";
 
     [Fact]
     public void OneFingerPansAndTwoFingersZoomWithinTheSceneLimits()
@@ -217,21 +214,7 @@ public class MapTests
     /// <summary>A save whose tutorial is complete, with these tokens and saved strings.</summary>
     static string Save(int _tokens, params (string key, string value)[] _strings)
     {
-        JsonObject ints = new JsonObject { ["FTUECompleted"] = 1, [Tokens] = _tokens };
-        foreach (ITuple screen in (Array)typeof(Scene).GetField("tutorial", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
-        {
-            string key = (string)screen[0];
-            ints["FTUEShown_" + key] = 1;
-            ints["FTUEChapterComplete_" + Regex.Replace(key, "_Start$", "")] = 1;
-        }
-        JsonObject strings = new JsonObject();
-        foreach ((string key, string value) in _strings)
-        {
-            strings[key] = value;
-        }
-        string prefs = GameRun.NewPrefsFile();
-        File.WriteAllText(prefs, new JsonObject { ["ints"] = ints, ["floats"] = new JsonObject(), ["strings"] = strings }.ToJsonString());
-        return prefs;
+        return GameRun.Prefs(GameRun.TutorialDone().Append((GameRun.Tokens, _tokens)), _strings);
     }
 
     /// <summary>A built cash building whose coins were last counted this long ago.</summary>

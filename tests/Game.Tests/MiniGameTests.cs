@@ -1,35 +1,17 @@
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The mini-game flow (choose a game and a character, play, pause, the end of round) and Aeroplane Cruise, from a save with the tutorial done.</summary>
 public class MiniGameTests
 {
-    static readonly string[] tutorial =
-    {
-        "chapter_one_welcome_Start", "chapter_two_repair_building_Start", "chapter_two_repair_building_DumbVille_First", "chapter_three_loot_box_Start",
-        "chapter_three_loot_box_Select_Done", "chapter_hospital_Start", "chapter_hospital_two_Start", "chapter_hospital_three_Start",
-        "chapter_hospital_three_Go_To", "chapter_hospital_End", "chapter_environments_Start", "chapter_environments_Danger",
-        "chapter_plane_min_Minimum", "chapter_plane_End", "chapter_lost_helmet_Catching",
-    };
-
     static readonly string[] toStart = { "frames 5", "click Canvas/Map/MiniGames", "click UIMiniGameSelect/AeroplaneCruise", "frames 5" };
 
     /// <summary>A save with every tutorial screen shown and chapter complete, as FTUEManager writes them, and the first plane score achievement seen.</summary>
     static string TutorialDone(string _current = "Numpty")
     {
-        string prefs = GameRun.NewPrefsFile();
-        string stats = "{\\\"id\\\":\\\"{0}\\\",\\\"currentCostumeID\\\":\\\"\\\",\\\"timeHospitalizedString\\\":\\\"\\\"}";
-        string characters = ",\"CurrentCharacterID\":\"" + _current + "\",\"SerializedCharacters\":\"" + stats.Replace("{0}", "Numpty") + ";" + stats.Replace("{0}", "Bungle") + "\"";
-        string ints = string.Join(",", tutorial.Select(k => "\"FTUEShown_" + k + "\":1,\"FTUEChapterComplete_" + (k.EndsWith("_Start") ? k[..^6] : k) + "\":1"));
-        File.WriteAllText(prefs, "{\"ints\":{\"FTUECompleted\":1," + ints + "},\"floats\":{},\"strings\":{\"ach_score_aero_1\":\"{\\\"achievementState\\\":\\\"Achieved\\\",\\\"savedScore\\\":3}\"" + characters + "}}");
-        return prefs;
-    }
-
-    static int Number(string _shown, string _label)
-    {
-        return int.Parse(Regex.Matches(_shown, Regex.Escape(_label) + ": (-?\\d+)").Last().Groups[1].Value);
+        string stats = "{\"id\":\"{0}\",\"currentCostumeID\":\"\",\"timeHospitalizedString\":\"\"}";
+        return GameRun.Prefs(GameRun.TutorialDone(), ("ach_score_aero_1", "{\"achievementState\":\"Achieved\",\"savedScore\":3}"), ("CurrentCharacterID", _current),
+            ("SerializedCharacters", stats.Replace("{0}", "Numpty") + ";" + stats.Replace("{0}", "Bungle")));
     }
 
     static object Game(GameRun _game)
@@ -64,16 +46,16 @@ public class MiniGameTests
     public void AFlightCollectsCoinsAndTheRingThenTheKiteEndsItOnTheEndOfRoundScreenUnlessASafeImpactTakesIt()
     {
         using GameRun game = new GameRun(TutorialDone());
-        int tokens = Number(game.Do(toStart.Append("show UICurrency").ToArray()), "tokensDisplayText");
+        int tokens = GameRun.Number(game.Do(toStart.Append("show UICurrency").ToArray()), "tokensDisplayText");
         string shown = game.Do("click UIMiniGameStart/Play", "seconds 15", "show HUD_MiniGame", "show EOR", "show UICurrency");
 
         Assert.Contains("HUD_MiniGame inactive", shown);
         Assert.Contains("EOR active", shown);
         Assert.Equal(1, game.Static("AeroplaneCruiseManager", "HoopsFlownThrough"));
-        Assert.Equal(tokens + 2, Number(shown, "tokensDisplayText"));
+        Assert.Equal(tokens + 2, GameRun.Number(shown, "tokensDisplayText"));
         // The distance flown plus 50 for the ring.
-        Assert.InRange(Number(shown, "EOR/Score"), 100, 120);
-        Assert.Equal(Number(shown, "EOR/Score"), Number(shown, "EOR/Best"));
+        Assert.InRange(GameRun.Number(shown, "EOR/Score"), 100, 120);
+        Assert.Equal(GameRun.Number(shown, "EOR/Score"), GameRun.Number(shown, "EOR/Best"));
         Assert.Contains("CharacterInfo/Lives: 2", shown);
         Assert.Empty((System.Collections.IList)game.Static("StandIn.EngineHost", "Errors"));
 
@@ -81,7 +63,7 @@ public class MiniGameTests
         using GameRun bungle = new GameRun(TutorialDone("Bungle"));
         shown = bungle.Do(toStart.Concat(new[] { "show UIMiniGameStart", "click UIMiniGameStart/Play", "seconds 20", "show EOR" }).ToArray());
         Assert.Contains("beanName: Bungle", shown);
-        Assert.InRange(Number(shown, "EOR/Score"), 128, 145);
+        Assert.InRange(GameRun.Number(shown, "EOR/Score"), 128, 145);
     }
 
     [Fact]
@@ -97,7 +79,7 @@ public class MiniGameTests
         string shown = game.Do("seconds 3", "show EOR");
 
         Assert.Contains("EOR active", shown);
-        Assert.InRange(Number(shown, "EOR/Score"), 1, 40);
+        Assert.InRange(GameRun.Number(shown, "EOR/Score"), 1, 40);
     }
 
     [Fact]
@@ -106,16 +88,16 @@ public class MiniGameTests
         using GameRun game = new GameRun(TutorialDone());
         game.Do(toStart);
         string shown = game.Do("click UIMiniGameStart/Play", "seconds 2", "click HUD_MiniGame/Pause", "show HUD_MiniGame", "show HUD_MiniGame/PauseMenu");
-        int paused = Number(shown, "HUD_MiniGame/Score");
+        int paused = GameRun.Number(shown, "HUD_MiniGame/Score");
         Assert.Contains("HUD_MiniGame/PauseMenu active", shown);
 
         shown = game.Do("seconds 2", "click PauseMenu/Resume", "show HUD_MiniGame");
-        Assert.Equal(paused, Number(shown, "HUD_MiniGame/Score"));
+        Assert.Equal(paused, GameRun.Number(shown, "HUD_MiniGame/Score"));
         Assert.Contains("HUD_MiniGame/Countdown: 3", shown);
 
         shown = game.Do("seconds 4", "show HUD_MiniGame", "show HUD_MiniGame/PauseMenu");
         Assert.Contains("HUD_MiniGame/PauseMenu inactive", shown);
-        Assert.InRange(Number(shown, "HUD_MiniGame/Score"), paused + 3, paused + 15);
+        Assert.InRange(GameRun.Number(shown, "HUD_MiniGame/Score"), paused + 3, paused + 15);
 
         shown = game.Do("click HUD_MiniGame/Pause", "click PauseMenu/Exit", "frames 2", "show UIMiniGameStart", "show HUD_MiniGame");
         Assert.Contains("UIMiniGameStart active", shown);
@@ -135,7 +117,7 @@ public class MiniGameTests
         Assert.Contains("HUD_MiniGame active", shown);
         Assert.Contains("EOR/ScoreBoosted active", shown);
         // The ad doubles the distance score; the ring adds its 50.
-        Assert.InRange(Number(shown, "EOR/Score"), 160, 200);
+        Assert.InRange(GameRun.Number(shown, "EOR/Score"), 160, 200);
         Assert.Contains("CharacterInfo/Lives: 1", shown);
 
         shown = game.Do("click EOR/ChangeBean", "frames 2", "show UIMiniGameStart", "show EOR");
@@ -157,8 +139,8 @@ public class MiniGameTests
     {
         using GameRun game = new GameRun(TutorialDone());
         game.Do(toStart);
-        int first = Number(game.Do("click UIMiniGameStart/Play", "seconds 3", "show HUD_MiniGame"), "HUD_MiniGame/Score");
-        int second = Number(game.Do("seconds 1", "show HUD_MiniGame"), "HUD_MiniGame/Score");
+        int first = GameRun.Number(game.Do("click UIMiniGameStart/Play", "seconds 3", "show HUD_MiniGame"), "HUD_MiniGame/Score");
+        int second = GameRun.Number(game.Do("seconds 1", "show HUD_MiniGame"), "HUD_MiniGame/Score");
         object round = Game(game);
         System.Type states = round.GetType().Assembly.GetType("MiniGameStates");
         System.Reflection.MethodInfo setState = round.GetType().GetMethod("SetState");
@@ -167,7 +149,7 @@ public class MiniGameTests
             setState.Invoke(round, new[] { System.Enum.Parse(states, "Paused") });
             setState.Invoke(round, new[] { System.Enum.Parse(states, "InPlay") });
         }
-        int third = Number(game.Do("seconds 1", "show HUD_MiniGame"), "HUD_MiniGame/Score");
+        int third = GameRun.Number(game.Do("seconds 1", "show HUD_MiniGame"), "HUD_MiniGame/Score");
         Assert.InRange(third - second, second - first - 1, second - first + 1);
 
         game.Do("seconds 12");

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -11,14 +10,7 @@ public class PyramidRunTests
 
     static string EgyptUnlocked()
     {
-        string prefs = GameRun.NewPrefsFile();
-        File.WriteAllText(prefs, "{\"ints\":{\"FTUEShown_chapter_two_repair_building_Start\":1},\"floats\":{},\"strings\":{\"Locked_Egypt\":\"Unlocked\"}}");
-        return prefs;
-    }
-
-    static int Number(string _shown, string _label)
-    {
-        return int.Parse(Regex.Matches(_shown, Regex.Escape(_label) + ": (-?\\d+)").Last().Groups[1].Value);
+        return GameRun.Prefs(new[] { ("FTUEShown_chapter_two_repair_building_Start", 1) }, ("Locked_Egypt", "Unlocked"));
     }
 
     /// <summary>The kits on the track, in the order they were laid, by the sign each carries.</summary>
@@ -44,8 +36,8 @@ public class PyramidRunTests
         // A tap before each crate (at x 27, 47 and 67) hops it.
         shown = game.Do("frames 95", "tap 540 960", "frames 74", "tap 540 960", "frames 62", "tap 540 960", "frames 30", "show HUD_MiniGame");
         Assert.Contains("HUD_MiniGame active", shown);
-        Assert.InRange(Number(shown, "HUD_MiniGame/Score"), 700, 790);
-        Assert.Equal(9, Number(shown, "HUD_MiniGame/Tokens"));
+        Assert.InRange(GameRun.Number(shown, "HUD_MiniGame/Score"), 700, 790);
+        Assert.Equal(9, GameRun.Number(shown, "HUD_MiniGame/Tokens"));
         object achievement = game.Static("AchievementManager", "GetAchievement", "ach_req_obstacles_1");
         Assert.Equal("AchievedButNotSeen", achievement.GetType().GetProperty("AchievementState").GetValue(achievement).ToString());
 
@@ -53,10 +45,10 @@ public class PyramidRunTests
         shown = game.Do("frames 150", "show HUD_MiniGame", "show EOR", "show UICurrency", "show PyramidRun/KitManager");
         Assert.Contains("HUD_MiniGame inactive", shown);
         Assert.Contains("EOR active", shown);
-        Assert.InRange(Number(shown, "EOR/Score"), 790, 840);
-        Assert.Equal(Number(shown, "EOR/Score"), Number(shown, "EOR/Best"));
+        Assert.InRange(GameRun.Number(shown, "EOR/Score"), 790, 840);
+        Assert.Equal(GameRun.Number(shown, "EOR/Score"), GameRun.Number(shown, "EOR/Best"));
         // A token a coin: three on the start kit, two on each very easy kit and the one on the easy kit's first ledge.
-        Assert.Equal(150 + 10, Number(shown, "tokensDisplayText"));
+        Assert.Equal(150 + 10, GameRun.Number(shown, "tokensDisplayText"));
         // Each kit was chosen by the score when it was laid, three kits ahead (at 0, 350, 550 and 750); the start kit and
         // the first very easy one were recycled behind.
         Assert.Equal(new[] { "VeryEasy", "VeryEasy", "Easy", "Medium", "Hard" }, Kits(shown));
@@ -75,11 +67,11 @@ public class PyramidRunTests
         string shown = game.Do("frames 130", "show HUD_MiniGame");
         Assert.Equal(0, safeImpacts.GetValue(run));
         Assert.Contains("HUD_MiniGame active", shown);
-        Assert.InRange(Number(shown, "HUD_MiniGame/Score"), 300, 340);
+        Assert.InRange(GameRun.Number(shown, "HUD_MiniGame/Score"), 300, 340);
 
         shown = game.Do("frames 250", "show EOR");
         Assert.Contains("EOR active", shown);
         // The second crate stands at x 47.
-        Assert.InRange(Number(shown, "EOR/Score"), 455, 470);
+        Assert.InRange(GameRun.Number(shown, "EOR/Score"), 455, 470);
     }
 }

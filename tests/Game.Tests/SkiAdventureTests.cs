@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using Xunit;
 
 /// <summary>Ski Adventure: each tap turns the skier the other way; gates score in combos; obstacles and the screen edge end the run.</summary>
@@ -8,8 +7,7 @@ public class SkiAdventureTests
     /// <summary>A save where Snow, and with it Ski Adventure, was unlocked, as MapManager.UnlockMap writes it.</summary>
     static GameRun StartSki()
     {
-        string prefs = GameRun.NewPrefsFile();
-        File.WriteAllText(prefs, "{\"ints\":{\"LockState_SkiAdventure\":1},\"floats\":{},\"strings\":{\"Locked_Snow\":\"UnlockedButNotSeen\"}}");
+        string prefs = GameRun.Prefs(new[] { ("LockState_SkiAdventure", 1) }, ("Locked_Snow", "UnlockedButNotSeen"));
         GameRun game = new GameRun(prefs);
         game.Do("frames 5", "click Map/MiniGames", "click UIMiniGameSelect/SkiAdventure", "frames 3", "click UIMiniGameStart/Play", "frames 25");
         return game;

@@ -1,6 +1,5 @@
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Space Drift played through the mini-game flow, from a save with the map tutorial done and the Space map unlocked as MapManager.UnlockMap saves it.</summary>
@@ -13,17 +12,11 @@ public class SpaceDriftTests
 
     static GameRun Play()
     {
-        string prefs = GameRun.NewPrefsFile();
-        string ints = string.Join(",", chapters.Select(c => "\"FTUEShown_" + c + "_Start\":1,\"FTUEChapterComplete_" + c + "\":1"));
-        File.WriteAllText(prefs, "{\"ints\":{\"FTUECompleted\":1," + ints + ",\"LockState_SpaceDrift\":1},\"floats\":{},\"strings\":{\"Locked_Space\":\"UnlockedButNotSeen\"}}");
+        IEnumerable<(string, int)> ints = GameRun.TutorialDone(chapters.Select(c => c + "_Start").ToArray()).Append(("FTUECompleted", 1)).Append(("LockState_SpaceDrift", 1));
+        string prefs = GameRun.Prefs(ints, ("Locked_Space", "UnlockedButNotSeen"));
         GameRun game = new GameRun(prefs);
         game.Do("frames 5", "click Canvas/Map/MiniGames", "click UIMiniGameSelect/SpaceDrift", "frames 3", "click UIMiniGameStart/Play", "frames 6");
         return game;
-    }
-
-    static int Number(string _shown, string _label)
-    {
-        return int.Parse(Regex.Matches(_shown, Regex.Escape(_label) + ": (-?\\d+)").Last().Groups[1].Value);
     }
 
     [Fact]
@@ -31,18 +24,18 @@ public class SpaceDriftTests
     {
         using GameRun game = Play();
         string shown = game.Do("seconds 2", "show HUD_MiniGame");
-        int launched = Number(shown, "HUD_MiniGame/Score");
+        int launched = GameRun.Number(shown, "HUD_MiniGame/Score");
         Assert.Contains("HUD_MiniGame/Tokens: 2", shown);
 
         shown = game.Do("drag 540 900 540 600", "seconds 2", "show HUD_MiniGame");
-        int flung = Number(shown, "HUD_MiniGame/Score");
+        int flung = GameRun.Number(shown, "HUD_MiniGame/Score");
         Assert.InRange(flung - launched, 40, 100);
 
         shown = game.Do("seconds 20", "show HUD_MiniGame", "show EOR");
         Assert.Contains("HUD_MiniGame inactive", shown);
         Assert.Contains("EOR active", shown);
-        Assert.InRange(Number(shown, "EOR/Score"), flung, flung + 50);
-        Assert.Equal(Number(shown, "EOR/Score"), Number(shown, "EOR/Best"));
+        Assert.InRange(GameRun.Number(shown, "EOR/Score"), flung, flung + 50);
+        Assert.Equal(GameRun.Number(shown, "EOR/Score"), GameRun.Number(shown, "EOR/Best"));
         Assert.Empty((System.Collections.IList)game.Static("StandIn.EngineHost", "Errors"));
     }
 

@@ -1,19 +1,18 @@
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 /// <summary>The store and its purchases, the bundle offer, ads, popups with the rate-me questions, the debug menu.</summary>
 public class StoreTests
 {
-    /// <summary>A save whose map chapters of the tutorial are done (past the save gate), with these extra ints.</summary>
+    /// <summary>A save whose map chapters of the tutorial are done (past the save gate), with these extra ints and strings (JSON members).</summary>
     public static string PrefsAfterTutorial(string _ints = "", string _strings = "")
     {
-        string[] shown = { "chapter_one_welcome_Start", "chapter_two_repair_building_Start", "chapter_two_repair_building_DumbVille_First", "chapter_three_loot_box_Start", "chapter_three_loot_box_Select_Done", "chapter_environments_Start", "chapter_environments_Danger" };
-        string[] chapters = { "chapter_one_welcome", "chapter_two_repair_building", "chapter_three_loot_box" };
-        string ints = string.Join(",", shown.Select(s => "\"FTUEShown_" + s + "\":1").Concat(chapters.Select(c => "\"FTUEChapterComplete_" + c + "\":1")));
-        string prefs = GameRun.NewPrefsFile();
-        File.WriteAllText(prefs, "{\"ints\":{" + ints + (_ints == "" ? "" : "," + _ints) + ",\"Inventory_Inventory+Collection`1[Inventory+CurrencyTypes]_Tokens\":150},\"floats\":{},\"strings\":{" + _strings + "}}");
-        return prefs;
+        string[] alsoShown = { "chapter_two_repair_building_DumbVille_First", "chapter_three_loot_box_Select_Done", "chapter_environments_Start", "chapter_environments_Danger" };
+        IEnumerable<(string, int)> ints = GameRun.TutorialDone("chapter_one_welcome_Start", "chapter_two_repair_building_Start", "chapter_three_loot_box_Start")
+            .Concat(alsoShown.Select(s => ("FTUEShown_" + s, 1))).Concat(JsonNode.Parse("{" + _ints + "}").AsObject().Select(i => (i.Key, (int)i.Value)));
+        return GameRun.Prefs(ints.Append((GameRun.Tokens, 150)), JsonNode.Parse("{" + _strings + "}").AsObject().Select(s => (s.Key, (string)s.Value)).ToArray());
     }
 
     static bool Interstitial(GameRun _game)

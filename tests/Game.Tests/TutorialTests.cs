@@ -1,9 +1,22 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>The tutorial from a new save, the mini-game tutorial panels and the pause menu's exit.</summary>
+/// <summary>The tutorial from a new save, its hospital and environments chapters, the mini-game tutorial panels and the pause menu's exit.</summary>
 public class TutorialTests
 {
-    const string Bakery = "tap 786 1153";
+    const string Bakery = "tap 786 1153", Diner = "tap 159 840", Station = "tap 159 1153", BesideSelected = "tap 472 1240";
+
+    /// <summary>A save as the game writes it, past the welcome, repair, loot box and plane chapters, with these tokens and saved strings.</summary>
+    static string PastEarlierChapters(int _tokens, params (string, string)[] _strings)
+    {
+        string[] screens = { "chapter_one_welcome_Start", "chapter_two_repair_building_Start", "chapter_two_repair_building_DumbVille_First", "chapter_three_loot_box_Start", "chapter_three_loot_box_Select_Done", "chapter_plane_End" };
+        return GameRun.Prefs(GameRun.TutorialDone(screens).Append(("FTUECompleted", 1)).Append((GameRun.Tokens, _tokens)),
+            new[] { ("CurrentCharacterID", "Numpty"), ("ach_score_aero_1", "{\"achievementState\":\"Achieved\",\"savedScore\":3}") }.Concat(_strings).ToArray());
+    }
 
     [Fact]
     public void ANewSaveWalksWelcomeRepairAndTheLootBoxEachScreenWithItsPointersAndNeverAgain()
@@ -85,5 +98,61 @@ public class TutorialTests
         Assert.Equal(true, ftue.GetType().GetProperty("IsFTUECompleted").GetValue(ftue));
         Assert.DoesNotContain("Well flown", game.Do(("click EOR/Map|frames 3|" + round).Split('|')));
         Assert.Equal(2, game.Output.Split("minigame.AeroplaneCruise.complete").Length - 1);
+    }
+
+    [Fact]
+    public void TheHospitalChaptersShowAtTheEndOfTheLastLifeOnTheMapAndAtTheCharacterChoiceWhichPointsToTheHospitalOnce()
+    {
+        using GameRun game = new GameRun(PastEarlierChapters(0, ("SerializedCharacters", "{\"id\":\"Numpty\",\"currentCostumeID\":\"\",\"numberOfDeaths\":2,\"timeHospitalizedString\":\"\"}")));
+        string[] toStart = { "click Map/MiniGames", "click UIMiniGameSelect/AeroplaneCruise", "frames 3" };
+        string lost = game.Do(new[] { "frames 5" }.Concat(toStart).Concat(new[] { "click UIMiniGameStart/Play", "seconds 20", "show Popups", "click Popups/Default_FTUE/Confirm", "click EOR/Hospital", "frames 3",
+            "show Popups", "click Popups/Default_FTUE/Confirm", "click Hospital/Back", "frames 3", "show Canvas/FTUE" }).ToArray());
+        string resting = game.Do(toStart.Concat(new[] { "show Popups", "click Popups/Default_FTUE/Confirm", "frames 2", "show Popups", "show chapter_hospital_three_Go_To/FTUE_Highlight_Darkonator(Clone)",
+            "show chapter_hospital_three_Go_To/FTUE_Arrow_Down(Clone)", "click Popups/Default_FTUE_2/Confirm", "show Canvas/FTUE", "click UIMiniGameStart/DisabledPlay", "frames 3", "show Canvas/Hospital", "show Popups",
+            "click Popups/Default_FTUE/Confirm", "show Canvas/FTUE", "click Hospital/Back", "frames 3" }).ToArray());
+        string again = game.Do(toStart.Concat(new[] { "show Canvas/FTUE", "show Canvas/Popups" }).ToArray());
+
+        Assert.Contains("Default_FTUE/Title: Out of lives", lost);
+        Assert.Contains("Default_FTUE/Title: The hospital", lost);
+        Assert.Contains("Canvas/FTUE inactive", lost);
+        Assert.Contains("Default_FTUE/Title: Resting", resting);
+        Assert.Contains("Default_FTUE_2/Title: Visit the hospital", resting);
+        Assert.Contains("FTUE_Highlight_Darkonator(Clone) active", resting);
+        Assert.Contains("FTUE_Arrow_Down(Clone) active", resting);
+        Assert.Contains("Canvas/FTUE active", resting);
+        Assert.Contains("Canvas/Hospital active", resting);
+        Assert.Contains("Default_FTUE/Title: Back soon", resting);
+        Assert.Contains("Canvas/FTUE inactive", resting);
+        Assert.Contains("Upsight event ftue.chapter_hospital_three.complete", game.Output);
+        Assert.Contains("Canvas/FTUE inactive", again);
+        Assert.Contains("Canvas/Popups inactive", again);
+    }
+
+    [Fact]
+    public void TheEnvironmentsChapterShowsOnceAQuarterOfTheFirstMapIsBuiltWaitsForTheStationAndNeverAgain()
+    {
+        string prefs = PastEarlierChapters(100, ("MapItem_dv_bakery", "{\"mapItemState\":\"Built\",\"startBuildTime\":0,\"hasBeenSeenByUIOnRepair\":true,\"currentCashAmount\":0,\"currentProductionTime\":0}"));
+        using (GameRun game = new GameRun(prefs))
+        {
+            Assert.Contains("Canvas/FTUE inactive", game.Do("frames 60", Diner, "frames 40", "click Demolished/Repair", "frames 3", BesideSelected, "frames 40", "show Canvas/FTUE", "quit"));
+        }
+        // An hour passes while the game is closed: the diner's repair is done, two of the five buildings are built.
+        JsonNode save = JsonNode.Parse(File.ReadAllText(prefs));
+        save["strings"]["MapItem_dv_diner"] = Regex.Replace((string)save["strings"]["MapItem_dv_diner"], "\"startBuildTime\":(\\d+)", m => "\"startBuildTime\":" + (long.Parse(m.Groups[1].Value) - TimeSpan.TicksPerHour));
+        File.WriteAllText(prefs, save.ToJsonString());
+
+        using (GameRun game = new GameRun(prefs))
+        {
+            string shown = game.Do("frames 60", "show Popups", "click Popups/Default_FTUE_2/Confirm", "show Canvas/FTUE", "show Canvas/Popups", Station, "frames 40", "show Popups", "click Popups/Default_FTUE/Confirm",
+                "show Canvas/FTUE", Bakery, "frames 40", BesideSelected, "frames 40", "show Canvas/FTUE");
+
+            Assert.Contains("Default_FTUE_2/Title: New places", shown);
+            Assert.Contains("Canvas/FTUE active", shown);
+            Assert.Contains("Canvas/Popups inactive", shown);
+            Assert.Contains("Default_FTUE/Title: Stay safe", shown);
+            Assert.Equal(new[] { "active", "inactive", "inactive" }, Regex.Matches(shown, "Canvas/FTUE (\\w+)").Select(m => m.Groups[1].Value));
+            Assert.Single(Regex.Matches(game.Output, "ftue.chapter_environments.begin"));
+            Assert.Contains("ftue.chapter_environments.complete", game.Output);
+        }
     }
 }
