@@ -187,14 +187,14 @@ public static partial class Scene
         Transform[] all = _ui.GetComponentsInChildren<Transform>(true);
         Component map = _ui.GetComponentInChildren<UIMap>(true);
         Component start = _ui.GetComponentInChildren<UIMiniGameStart>(true);
-        Mark(FieldObject(map, "repairButtonActive"), FTUEManager.FTUEButtons.Repair, _ftue, "chapter_two_repair_building_DumbVille_First");
-        Mark(FieldObject(map, "shopButton"), FTUEManager.FTUEButtons.Shop, _ftue, null);
-        Mark(_ui.GetComponentsInChildren<PurchaseChestButton>(true).FirstOrDefault()?.gameObject, FTUEManager.FTUEButtons.Chest, _ftue, null);
-        Mark(all.FirstOrDefault(t => t.name == "Collections" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.Collections, _ftue, null);
-        Mark(all.FirstOrDefault(t => t.name == "MiniGames" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.MiniGames, _ftue, null);
-        Mark(all.FirstOrDefault(t => t.name == "Play" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.Play, _ftue, null);
-        Mark(FieldObject(start, "disabledPlayButton"), FTUEManager.FTUEButtons.Hospital, _ftue, "chapter_hospital_three_Go_To");
-        Mark(all.FirstOrDefault(t => t.name == "Travel" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.Travel, _ftue, null);
+        Mark(FieldObject(map, "repairButtonActive"), FTUEManager.FTUEButtons.Repair, _ftue, true);
+        Mark(FieldObject(map, "shopButton"), FTUEManager.FTUEButtons.Shop, _ftue, false);
+        Mark(_ui.GetComponentsInChildren<PurchaseChestButton>(true).FirstOrDefault()?.gameObject, FTUEManager.FTUEButtons.Chest, _ftue, false);
+        Mark(all.FirstOrDefault(t => t.name == "Collections" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.Collections, _ftue, false);
+        Mark(all.FirstOrDefault(t => t.name == "MiniGames" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.MiniGames, _ftue, false);
+        Mark(all.FirstOrDefault(t => t.name == "Play" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.Play, _ftue, false);
+        Mark(FieldObject(start, "disabledPlayButton"), FTUEManager.FTUEButtons.Hospital, _ftue, true);
+        Mark(all.FirstOrDefault(t => t.name == "Travel" && t.GetComponent<Button>())?.gameObject, FTUEManager.FTUEButtons.Travel, _ftue, false);
     }
 
     static GameObject PointerPrefab(string _name)
@@ -224,8 +224,8 @@ public static partial class Scene
         return go;
     }
 
-    /// <summary>The button is marked; a press while the screen <paramref name="_completesScreen"/> is up completes it.</summary>
-    static void Mark(GameObject _button, FTUEManager.FTUEButtons _buttonToMap, FTUEManager _ftue, string _completesScreen)
+    /// <summary>The button is marked; where <paramref name="_completesScreen"/>, a press completes the tutorial screen that is up.</summary>
+    static void Mark(GameObject _button, FTUEManager.FTUEButtons _buttonToMap, FTUEManager _ftue, bool _completesScreen)
     {
         if (_button == null)
         {
@@ -236,15 +236,9 @@ public static partial class Scene
             _button.AddComponent<RectTransform>();
         }
         _button.AddComponent<UI_FTUEMapButton>().buttonToMap = _buttonToMap;
-        if (_completesScreen != null && _button.GetComponent<Button>() != null)
+        if (_completesScreen && _button.GetComponent<Button>() != null)
         {
-            _button.GetComponent<Button>().onClick.AddListener(() =>
-            {
-                if (_ftue.GetScreen(_completesScreen).gameObject.activeSelf)
-                {
-                    _ftue.CompleteFTUEScreenIfNecessary();
-                }
-            });
+            _button.GetComponent<Button>().onClick.AddListener(_ftue.CompleteFTUEScreenIfNecessary);
         }
     }
 }

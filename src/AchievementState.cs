@@ -7,5 +7,6 @@ public enum AchievementState
 	NotAchieved,
 	AchievedButNotSeen,
 	Achieved,
-	Locked
+	// Not reached yet: the name UIEOR reads for the plane goal's minimum-score screen.
+	Locked = NotAchieved
 }

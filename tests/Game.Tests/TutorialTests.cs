@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -85,19 +86,35 @@ public class TutorialTests
         Assert.Contains("PauseMenu/Exit active", shown);
     }
 
+    /// <summary>The settings' multiplier of the score goals, read again as the game does on a settings update.</summary>
+    static void ScoreGoalMultiplier(GameRun _game, string _multiplier)
+    {
+        ((Dictionary<string, string>)_game.Static("Upsight", "managedVariables"))["achievement_score_required_multiplier"] = _multiplier;
+        _game.Static("AchievementManager", "UpdateAchievementRemoteVariables");
+    }
+
     [Fact]
-    public void ThePlaneChapterEndsTheTutorialAfterARoundOnce()
+    public void ThePlaneChapterAsksForTheGoalUntilARoundReachesItThenEndsTheTutorialOnce()
     {
         using GameRun game = new GameRun(StoreTests.PrefsAfterTutorial());
-        string round = "click Map/MiniGames|click UIMiniGameSelect/AeroplaneCruise|frames 2|click UIMiniGameStart/Play|seconds 20|show Popups";
-        string shown = game.Do(("frames 5|" + round + "|click Popups/Default_FTUE/Confirm|show Canvas/FTUE").Split('|'));
-
-        Assert.Contains("Default_FTUE/Title: Well flown", shown);
-        Assert.Contains("Canvas/FTUE inactive", shown);
         object ftue = game.Static("ManagersMaster", "FTUEManager");
+        string[] round = "click Map/MiniGames|click UIMiniGameSelect/AeroplaneCruise|frames 2|click UIMiniGameStart/Play|seconds 20|show Popups|click Popups/Default_FTUE/Confirm|show Canvas/FTUE|click EOR/Map|frames 3".Split('|');
+
+        // A round scores about 110: the plane goal of 3 is raised above it for the first round only.
+        ScoreGoalMultiplier(game, "100");
+        string below = game.Do(round.Prepend("frames 5").ToArray());
+        Assert.Contains("Default_FTUE/Title: Keep flying", below);
+        Assert.Contains("Canvas/FTUE inactive", below);
+        Assert.Equal(false, ftue.GetType().GetProperty("IsFTUECompleted").GetValue(ftue));
+
+        ScoreGoalMultiplier(game, "1");
+        string reached = game.Do(round);
+        Assert.Contains("Default_FTUE/Title: Well flown", reached);
+        Assert.Contains("Canvas/FTUE inactive", reached);
         Assert.Equal(true, ftue.GetType().GetProperty("IsFTUECompleted").GetValue(ftue));
-        Assert.DoesNotContain("Well flown", game.Do(("click EOR/Map|frames 3|" + round).Split('|')));
-        Assert.Equal(2, game.Output.Split("minigame.AeroplaneCruise.complete").Length - 1);
+
+        Assert.DoesNotMatch("Well flown|Keep flying", game.Do(round));
+        Assert.Equal(3, game.Output.Split("minigame.AeroplaneCruise.complete").Length - 1);
     }
 
     [Fact]
