@@ -39,6 +39,7 @@ public abstract class MiniGame : MonoBehaviour
 	private List<Perk> addedPerks = new List<Perk>();
 	private bool perksApplied;
 	private int registeredScore;
+	private float coinTokens;
 	private float timeScaleBeforePause = 1f;
 	#endregion
 
@@ -211,6 +212,7 @@ public abstract class MiniGame : MonoBehaviour
 		currentScore = 0;
 		registeredScore = 0;
 		currentTokens = 0;
+		coinTokens = 0f;
 		remainingSafeImpacts = 0;
 		scoreMultiplier = defaultScoreMultiplier;
 		ResetInputBuffer();
@@ -230,6 +232,10 @@ public abstract class MiniGame : MonoBehaviour
 		if (WatchAdScoreMultiplier)
 		{
 			scoreMultiplier *= Config.GetFloat(Config.kAdScoreMultiplier);
+		}
+		if (Inventory.BuildingPerks.Get(Inventory.BuildingPerkTypes.ScoreIncrease) > 0)
+		{
+			scoreMultiplier *= DefaultVariables.Get("PerkScore");
 		}
 	}
 
@@ -299,13 +305,18 @@ public abstract class MiniGame : MonoBehaviour
 	}
 
 	/// <summary>
-	/// One token per coin, kept in the round count, the character's count and the HUD.
+	/// One token per coin, times PerkTokens in whole tokens while a tokens building perk runs, kept
+	/// in the round count, the character's count and the HUD.
 	/// </summary>
 	protected void CollectCash(Vector3 _worldPos, CameraTypes _camera)
 	{
-		Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, 1, false);
-		currentTokens++;
-		currentCharacterStats.tokensCollected++;
+		bool perk = Inventory.BuildingPerks.Get(Inventory.BuildingPerkTypes.TokensIncrease) > 0 || Inventory.BuildingPerks.Get(Inventory.BuildingPerkTypes.TokensIncrease2) > 0;
+		coinTokens += perk ? DefaultVariables.Get("PerkTokens") : 1f;
+		int tokens = Mathf.FloorToInt(coinTokens) - currentTokens;
+
+		Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, tokens, false);
+		currentTokens += tokens;
+		currentCharacterStats.tokensCollected += tokens;
 		ManagersMaster.UIMaster.HUDManager.SetTokens(currentTokens);
 	}
 	#endregion

@@ -59,11 +59,12 @@ public class PerkManager : MonoBehaviour
 			}
 		}
 
-		// Extra lives come only from the character and its costume. Perks added through AddPerk
-		// are ignored for this type.
+		// Extra lives come only from the character, its costume and a running AddLifePoint building
+		// perk. Perks added through AddPerk are ignored for this type.
 		if (_type == PerkTypes.ExtraLives)
 		{
 			CharacterParams charParams = _forcedCharacter ?? CharacterManager.CurrentCharacterParams;
+			perkAmount += Inventory.BuildingPerks.Get(Inventory.BuildingPerkTypes.AddLifePoint);
 
 			// if current character has an extra life, account for it
 			if (charParams.perkType == _type)

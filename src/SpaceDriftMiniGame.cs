@@ -1049,11 +1049,8 @@ public class SpaceDriftMiniGame : MiniGame
 				}
 				break;
 			case Layer.Pickup:
-				Inventory.Currencies.Add(Inventory.CurrencyTypes.Tokens, 1, false);
-				currentTokens++;	
-				currentCharacterStats.tokensCollected++;
+				CollectCash(_other.transform.position, CameraTypes.SpaceDriftMiniGame);
 				_other.GetComponent<Pickup>().Collect();	
-				ManagersMaster.UIMaster.HUDManager.SetTokens(currentTokens);
 				CoinCollected();
 				break;
 		}

@@ -148,6 +148,30 @@ public class MapTests
     }
 
     [Fact]
+    public void RunningPerksGiveALifeAndMultiplyARoundsScoreAndTokensUntilTheyEnd()
+    {
+        string[] round = { "click Map/MiniGames", "click UIMiniGameSelect/AeroplaneCruise", "frames 3", "show UIMiniGameStart", "click UIMiniGameStart/Play", "seconds 20", "show EOR", "show UICurrency", "quit" };
+        string prefs = SavedPerks(Save(0, ("MapItem_dv_gym", "{\"mapItemState\":\"Built\",\"startBuildTime\":0,\"hasBeenSeenByUIOnRepair\":true}")), "ScoreIncrease", "TokensIncrease");
+        using (GameRun game = new GameRun(prefs))
+        {
+            string shown = game.Do(new[] { "frames 60", Gym, "frames 40", "click PerkActivation/Boost", "frames 5", BesideSelected, "frames 40" }.Concat(round).ToArray());
+            Assert.Contains("beanLivesText: 4", shown);
+            // The settings' 1.5 times the distance, plus the ring's 50; 1.5 times the two coins, in whole tokens.
+            Assert.InRange(GameRun.Number(shown, "EOR/Score"), 135, 165);
+            Assert.Contains("tokensDisplayText: 3", shown);
+        }
+        Later(prefs, TimeSpan.FromMinutes(2));
+
+        using (GameRun game = new GameRun(SavedPerks(prefs, "TokensIncrease2")))
+        {
+            string shown = game.Do(round.Prepend("frames 60").ToArray());
+            Assert.Contains("beanLivesText: 3", shown);
+            Assert.InRange(GameRun.Number(shown, "EOR/Score"), 100, 120);
+            Assert.Contains("tokensDisplayText: 6", shown);
+        }
+    }
+
+    [Fact]
     public void ABuildingRepairedWithACharacterWaitsForItsClaimWhichShowsTheUnlockScreenAndOwnsIt()
     {
         string bank = "{\"mapItemState\":\"Repairing\",\"startBuildTime\":" + DateTime.Now.AddHours(-1).Ticks + ",\"hasBeenSeenByUIOnRepair\":false,\"currentCashAmount\":0,\"currentProductionTime\":0}";
@@ -233,6 +257,21 @@ public class MapTests
             strings[key] = Regex.Replace((string)strings[key], "\"(startBuildTime|currentProductionTime|timeTick)\":([1-9][0-9]*)", m => "\"" + m.Groups[1].Value + "\":" + (long.Parse(m.Groups[2].Value) - _time.Ticks));
         }
         File.WriteAllText(_prefs, save.ToJsonString());
+    }
+
+    /// <summary>The save with these building perks started now, as BuildingPerkManager and the inventory keep them.</summary>
+    static string SavedPerks(string _prefs, params string[] _perks)
+    {
+        JsonNode save = JsonNode.Parse(File.ReadAllText(_prefs));
+        string records = (string)save["strings"]["SerializedPerks"];
+        foreach (string perk in _perks)
+        {
+            save["ints"]["Inventory_Inventory+Collection`1[Inventory+BuildingPerkTypes]_" + perk] = 1;
+            records = (records == null ? "" : records + ";") + "{\"perkType\":\"" + perk + "\",\"timeTick\":" + DateTime.Now.Ticks + "}";
+        }
+        save["strings"]["SerializedPerks"] = records;
+        File.WriteAllText(_prefs, save.ToJsonString());
+        return _prefs;
     }
 
     static int Seconds(string _shown)
