@@ -40,7 +40,7 @@ public class FPPManager : MonoBehaviour
         float seconds = (float)diff.TotalSeconds;
         // Splits the remaining seconds into hh:mm:ss, e.g. 3725 gives "01:02:05"; after expiry the
         // parts go negative.
-        return Mathf.Floor( seconds / 60 / 60 ).ToString( "00" ) + ":" + ( Mathf.Floor( seconds / 60 ) % 60 ).ToString( "00" ) + ":" + ( seconds % 60 ).ToString( "00" );    
+        return Mathf.Floor( seconds / 60 / 60 ).ToString( "00" ) + ":" + ( Mathf.Floor( seconds / 60 ) % 60 ).ToString( "00" ) + ":" + Mathf.Floor( seconds % 60 ).ToString( "00" );    
     }
     
     public void Init()

@@ -126,6 +126,9 @@ public class ManagersMaster : MonoBehaviour
         WorldSpaceMaster.Init();
         BuildingPerkManager.Init();
         CosmeticSystem.Init();
+        // Once the costumes, and so the lives, are known: characters whose hospital time ran out
+        // while the game was closed leave the hospital.
+        UIMaster.UIHospital.UpdateBeds();
         PushNotifications.Init();
         Config.Init();
         Analytics.Init();

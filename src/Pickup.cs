@@ -82,7 +82,7 @@ public class Pickup : MonoBehaviour
             {
                 case MiniGameType.PyramidRun:
                     PyramidRunMiniGame pyramidGame = ManagersMaster.MinigameManager.CurrentMiniGame as PyramidRunMiniGame;
-                    if (pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stopped || pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stopped || pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stumbling || pyramidGame.state != MiniGameStates.InPlay)
+                    if (pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stopped || pyramidGame.currentState == PyramidRunMiniGame.PyramidRunPlayerState.Stumbling || pyramidGame.state != MiniGameStates.InPlay)
                     {
                         return;
                     }

@@ -224,9 +224,11 @@ public class CharacterTests
         string prefs = Save(0, planeGoalSeen, ("CurrentCharacterID", "Dimwit"), ("HospitalList", "Numpty,Dimwit,Goof,Blunder"),
             Owned(("Numpty", "", 3, false), ("Dimwit", "", 3, true), ("Goof", "", 5, true), ("Blunder", "", 5, true)));
         using GameRun game = new GameRun(prefs);
-        string hospital = game.Do(toStart.Concat(new[] { "click UIMiniGameStart/DisabledPlay", "frames 3", "show Canvas/Hospital", "click Hospital/Back", "click UIMiniGameStart/Back" }).ToArray());
-        string start = game.Do(new[] { "click Map/CharacterSelect", "click UICharacterSelect/Numpty", "click UICharacterSelect/Close" }.Concat(toStart).Append("show UIMiniGameStart/Play").ToArray());
+        // Numpty's time ran out while the game was closed: it can be picked at once.
+        string start = game.Do(new[] { "frames 5", "click Map/CharacterSelect", "click UICharacterSelect/Numpty", "click UICharacterSelect/Close" }.Concat(toStart.Skip(1)).Append("show UIMiniGameStart/Play").ToArray());
+        string hospital = game.Do("click UIMiniGameStart/Back", "frames 40", "tap 472 1153", "frames 5", "show Canvas/Hospital");
 
+        Assert.DoesNotContain("not clickable", start);
         Assert.Contains("Bed1/Patient(Clone)/nameText: Dimwit", hospital);
         Assert.Contains("Bed2/Patient(Clone)/nameText: Goof", hospital);
         Assert.Contains("waitingListContainer/Patient(Clone)/nameText: Blunder", hospital);

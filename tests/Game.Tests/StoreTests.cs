@@ -74,7 +74,7 @@ public class StoreTests
         using GameRun game = new GameRun(PrefsAfterTutorial("\"GamesPlayedForFPP\":2"));
         string shown = game.Do("frames 5", "show Popups/Popup_FPP");
 
-        Assert.Matches("Popup_FPP/Countdown: 00:59:\\d\\d", shown);
+        Assert.Matches("Popup_FPP/Countdown: 00:59:[0-5]\\d", shown);
 
         game.Static("StandIn.EngineHost", "MarkPaid", "fpp");
         shown = game.Do("click Popups/Popup_FPP/Buy", "frames 3", "show Canvas/Unlock", "show Canvas/Popups");
