@@ -737,9 +737,11 @@ public class MapManager : MonoBehaviour
 				else
 				{
 					// Swipe travel is not allowed while the FTUE screen is showing. Returning here
-					// also skips the reset below, so mouseDown stays set until the next press.
+					// also skips the reset below, so mouseDown stays set until the next press; the
+					// pressed building is let go, so a later tap on the ground cannot select it.
 					if (ManagersMaster.UIMaster.PanelManager.IsScreenEnabled(PanelID.FTUE))
 					{
+						potentialActiveItem = null;
 						return;
 					}
 

@@ -33,13 +33,13 @@ public class PinchZoom : MonoBehaviour
 
     [Space(5f)]
     [Header("Boundaries")]
-    public float panLimitLeft = float.MinValue;
+    public float panLimitLeft = float.MaxValue;
     /// <summary>
     /// Defaults leave the pan limits effectively open. Init passes them to SetCameraLimits, which
     /// offsets them from the starting frustum.
     /// </summary>
     public float panLimitRight = float.MaxValue;
-    public float panLimitUp = float.MinValue;
+    public float panLimitUp = float.MaxValue;
     public float panLimitDown = float.MaxValue;
 
     [SerializeField]
@@ -259,10 +259,15 @@ public class PinchZoom : MonoBehaviour
     {
         // Unblocking first keeps the MapManager's count from stacking when a new snap starts
         // before the previous one ends. UpdateSnapping releases the block on completion.
-        ManagersMaster.WorldSpaceMaster.MapManager.UnblockInput();
+        if (IsSnapping())
+        {
+            ManagersMaster.WorldSpaceMaster.MapManager.UnblockInput();
+        }
         ManagersMaster.WorldSpaceMaster.MapManager.BlockInput();
         snapToDestination = _pos;
-        snapToZoom = _zoom;
+        // With no place and no zoom to aim at, the snap holds the current zoom, so it still runs
+        // its time and completes.
+        snapToZoom = _pos == null && _zoom == 0f ? childCamera.fieldOfView : _zoom;
         zoomBeforeSnapping = childCamera.fieldOfView;
         posBeforeSnapping = MyTrans.position;
         // -1 is the marker for "use the serialized snapTime".
@@ -274,9 +279,6 @@ public class PinchZoom : MonoBehaviour
     public void RestorePreSnapZoom(Vector3? _snapToPos = null)
     {
         StartSnappingTo(_snapToPos, zoomBeforeSnapping);
-        // Cleared after the call, because StartSnappingTo overwrites zoomBeforeSnapping with the
-        // current field of view.
-        zoomBeforeSnapping = 0f;
     }
 
     private void UpdateSnapping()
@@ -298,13 +300,15 @@ public class PinchZoom : MonoBehaviour
                 this.selectedBuildingCamera.fieldOfView = this.childCamera.fieldOfView;
                 snapToZoom = 0f;
             }
-            // The callback is cleared after it runs, so it fires only once per snap.
+            // The block is released and the callback cleared before it runs, so it fires only once
+            // per snap and a snap that it starts keeps its own callback and block.
+            ManagersMaster.WorldSpaceMaster.MapManager.UnblockInput();
             if (OnSnapComplete != null)
             {
-                OnSnapComplete();
+                Action onSnapComplete = OnSnapComplete;
                 OnSnapComplete = null;
+                onSnapComplete();
             }
-            ManagersMaster.WorldSpaceMaster.MapManager.UnblockInput();
 
             return;
         }
@@ -382,7 +386,7 @@ public class PinchZoom : MonoBehaviour
         switch (this.touchStateOneFinger)
         {
             case PinchZoom.TouchStates.None:
-                if (inputBlockers == 0 && Input.GetMouseButtonDown(0) && _touchCount == 1)
+                if (inputBlockers == 0 && Input.GetMouseButtonDown(0) && _touchCount < 2)
                 {
                     ResetPanMomentum();
                     this.touchStateOneFinger = PinchZoom.TouchStates.Down;
@@ -399,7 +403,7 @@ public class PinchZoom : MonoBehaviour
                     }
                     else
                     {
-                        if (_touchCount == 1)
+                        if (_touchCount < 2)
                         {
                             Vector2 currentInputPosition = Input.mousePosition;
                             if (this.oldTouchPositions[0] == null)
@@ -481,7 +485,7 @@ public class PinchZoom : MonoBehaviour
                 {
                     return;
                 }
-                Vector2 newOldTouchMidPos = (Vector2)(oldTouchPositions[0] + oldTouchPositions[1]) * 0.5f;
+                Vector2 newOldTouchMidPos = (touchPositions[0] + touchPositions[1]) * 0.5f;
                 Vector2 midTouchDelta = oldTouchMidPos - newOldTouchMidPos;
                 this.Pan(midTouchDelta);
                 this.oldTouchMidPos = newOldTouchMidPos;
@@ -512,11 +516,11 @@ public class PinchZoom : MonoBehaviour
 
     private void UpdatePanHistory(Vector3 _velocity)
     {
-        this.panVels[this.panVelsSaved] = _velocity;
+        this.panVels[this.panVelsSaved % this.panVels.Length] = _velocity;
         this.panVelsSaved++;
-        // Wraps the write index. Note that panVelsSaved then counts from 0 again, not the total
-        // stored.
-        if (this.panVelsSaved == this.panVels.Length)
+        // Wraps back by one buffer length, so once the buffer has filled panVelsSaved stays at
+        // least its length and the average takes every slot.
+        if (this.panVelsSaved == 2 * this.panVels.Length)
         {
             this.panVelsSaved -= this.panVels.Length;
         }
@@ -581,9 +585,9 @@ public class PinchZoom : MonoBehaviour
 
     private void UpdateZoomHistory(float _zoomVel)
     {
-        this.zoomVels[this.zoomVelsSaved] = _zoomVel;
+        this.zoomVels[this.zoomVelsSaved % this.zoomVels.Length] = _zoomVel;
         this.zoomVelsSaved++;
-        if (this.zoomVelsSaved == this.zoomVels.Length)
+        if (this.zoomVelsSaved == 2 * this.zoomVels.Length)
         {
             this.zoomVelsSaved -= this.zoomVels.Length;
         }

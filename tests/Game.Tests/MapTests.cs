@@ -31,6 +31,46 @@ public class MapTests
     }
 
     [Fact]
+    public void WithTheDefaultPanLimitsTheMapStaysWhereItIs()
+    {
+        using GameRun game = new GameRun(Save(0));
+        game.Do("frames 60");
+
+        // The scene sets the four limits; here they take the class's own defaults, as a scene that leaves them would.
+        object pinchZoom = PinchZoom(game), defaults = Activator.CreateInstance(pinchZoom.GetType());
+        foreach (string limit in new[] { "panLimitLeft", "panLimitRight", "panLimitUp", "panLimitDown" })
+        {
+            pinchZoom.GetType().GetField(limit).SetValue(pinchZoom, pinchZoom.GetType().GetField(limit).GetValue(defaults));
+        }
+        pinchZoom.GetType().GetMethod("Init").Invoke(pinchZoom, null);
+        Assert.Contains("Name: Bakery", game.Do("frames 5", Bakery, "frames 40", "show BuildingInfo/Name"));
+    }
+
+    [Fact]
+    public void ScriptedSnapsZoomFromTheCurrentViewRunTheirCallbacksAndThenFreeTheMap()
+    {
+        using GameRun game = new GameRun(Save(0));
+        game.Do("frames 60");
+        object pinchZoom = PinchZoom(game);
+        object camera = pinchZoom.GetType().GetField("childCamera").GetValue(pinchZoom);
+
+        // The start's last snap zoomed out from the closest zoom; restoring it zooms in from full zoom-out.
+        pinchZoom.GetType().GetMethod("RestorePreSnapZoom").Invoke(pinchZoom, new object[] { null });
+        game.Do("frames 1");
+        Assert.InRange((float)camera.GetType().GetProperty("fieldOfView").GetValue(camera), 12f, 30f);
+
+        // A snap to no place and no zoom still ends, and the snap that its callback starts keeps its own callback.
+        bool done = false;
+        Action second = () => done = true;
+        Action first = () => Snap(pinchZoom, 30f, second);
+        game.Do("frames 40");
+        Snap(pinchZoom, 0f, first);
+        game.Do("frames 80");
+        Assert.True(done);
+        Assert.Contains("Name: Bakery", game.Do(Bakery, "frames 40", "show BuildingInfo/Name"));
+    }
+
+    [Fact]
     public void ATapSelectsABuildingAndSnapsToItAndATapOnTheGroundDeselects()
     {
         using GameRun game = new GameRun(Save(100));
@@ -233,6 +273,20 @@ public class MapTests
         Assert.DoesNotContain("world_unlocked", game.Output);
         Assert.Contains("newMapNotification inactive", shown);
         Assert.Contains("newMiniGameNotification inactive", shown);
+    }
+
+    /// <summary>The map's camera rig.</summary>
+    static object PinchZoom(GameRun _game)
+    {
+        object world = _game.Static("ManagersMaster", "WorldSpaceMaster");
+        object map = world.GetType().GetProperty("MapManager").GetValue(world);
+        return map.GetType().GetProperty("PinchZoom").GetValue(map);
+    }
+
+    /// <summary>The rig's scripted snap, in its serialized time, to no place and this zoom (0: none).</summary>
+    static void Snap(object _pinchZoom, float _zoom, Action _onSnapComplete)
+    {
+        _pinchZoom.GetType().GetMethod("StartSnappingTo").Invoke(_pinchZoom, new object[] { null, _zoom, -1f, _onSnapComplete });
     }
 
     /// <summary>A save whose tutorial is complete, with these tokens and saved strings.</summary>
