@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static partial class Scene
 {
     /// <summary>The characters that rewarded ads give, each at its running total of ads watched.</summary>
-    static readonly (string id, int ads)[] freeCharacters = { ("Dimwit", 2), ("Goof", 3) };
+    static readonly (string id, int ads)[] freeCharacters = { ("Dimwit", 2), ("Goof", 3), ("Blunder", 5) };
 
     static partial void BuildCharacterPart(UIMaster _ui, WorldSpaceMaster _world)
     {

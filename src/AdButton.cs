@@ -35,11 +35,9 @@ public class AdButton : MonoBehaviour {
                 Analytics.ShowOfflineRewardedAd(scope, true, videoRewardId, 1, new Analytics.OnRewardedAdShown((string s, UpsightContentAttributes attribs) => {
                     OnAdShown();
                 }), new Analytics.OnRewardedAdDismissed((string s, UpsightReward reward, bool timedOut) => {
-                    // A timed-out video does not report dismissal, so listeners waiting on
-                    // onAdDismissed get no call in that case.
-                    if(!timedOut) {
-                        OnAdDismissed();
-                    }
+                    // Dismissal is reported even when the video timed out, so listeners waiting
+                    // on onAdDismissed always get their call.
+                    OnAdDismissed();
                 }));
             } else {
                 // Ad fell through, send msg
@@ -52,7 +50,7 @@ public class AdButton : MonoBehaviour {
                 Analytics.ShowInterstitialAd( scope, new Analytics.OnBillboardShown((string s, UpsightContentAttributes attribs) => {
                     OnAdShown();
                 }), new Analytics.OnBillboardDismissed((string s, bool timedOut) => {
-                    // Unlike the video case, dismissal is reported even when the interstitial
+                    // As in the video case, dismissal is reported even when the interstitial
                     // timed out.
                     OnAdDismissed();
                 }), true, true );

@@ -72,7 +72,7 @@ public class CosmeticSystem
 				if (string.IsNullOrEmpty(data))
 					this.perkAmount = 0;
 				else
-					this.perkAmount = System.Single.Parse(data);
+					this.perkAmount = System.Single.Parse(data, System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			{
@@ -82,9 +82,9 @@ public class CosmeticSystem
 
 			{
 				string data = _csvData[(int)CSVFields.Weight];
-				// Convert.ToSingle and Single.Parse use the current culture, so a decimal point
-				// may misparse on locales that write a comma.
-				this.weight = System.Convert.ToSingle(data);
+				// PerkAmount and Weight are read in the invariant culture, so the CSV's decimal point
+				// parses the same on locales that write a comma.
+				this.weight = System.Convert.ToSingle(data, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -172,8 +172,8 @@ public class CosmeticSystem
 			string[] split = lineText.Split(',');
 
 			CosmeticItemParams parameters = new CosmeticItemParams(split);
-			// A duplicate id is logged and kept out of the lookup, but the duplicate row still
-			// goes into the character and rarity lists below.
+			// A duplicate id is logged and kept out of the lookup; a duplicate of the same
+			// character is also kept out of the character and rarity lists below.
 			if(ParametersDatabase.ContainsKey(parameters.id))
 			{
 				Debug.LogError("Duplicated Cosmetic Item found with id " + parameters.id + " found in CosmeticSystem.csv");
@@ -186,8 +186,9 @@ public class CosmeticSystem
 			if (!CosmeticSystem.allItemsByCharacter.ContainsKey(parameters.characterId)) {
 				CosmeticSystem.allItemsByCharacter.Add(parameters.characterId, new List<CosmeticItemParams>());
 			}
-			if (CosmeticSystem.allItemsByCharacter[parameters.characterId].Contains(parameters)) {
+			if (CosmeticSystem.allItemsByCharacter[parameters.characterId].Exists(item => item.id == parameters.id)) {
 				Debug.LogError("Duplicated cosmetic item found in CosmeticItems.csv");
+				continue;
 			}
 			else {
 				CosmeticSystem.allItemsByCharacter[parameters.characterId].Add(parameters);

@@ -5,6 +5,10 @@ public class LowEndDevice : MonoBehaviour {
 	// Down res system the devices than are using an hdpi screen, also support for size
 	public static void DownRes()
 	{
+		// A device that reports no dpi (0) keeps its resolution, since its size cannot be known.
+		if (Screen.dpi == 0.0f)
+			return;
+
 		// Target 140 dpi below 300 dpi, otherwise 280.
 		Vector2 resolution = DpiToResolution((Screen.dpi < 300.0f) ?140 : 280);
 		

@@ -33,7 +33,7 @@ public class UICurrency : MonoBehaviour
         if (type is Inventory.CurrencyTypes && (Inventory.CurrencyTypes)(object)type == Inventory.CurrencyTypes.Tokens)
         {
             // Token value has ticked up
-            if (tickTextUp && newVal > oldVal)
+            if (tickTextUp && newVal > oldVal && gameObject.activeInHierarchy)
             {
                 if (tickTextCoroutine != null)
                 {
@@ -44,7 +44,7 @@ public class UICurrency : MonoBehaviour
 
                 tickTextCoroutine = StartCoroutine(DelayedUpdateText(newVal));
             }
-            // Token value has ticked down or no ticking is required
+            // Token value has ticked down, no ticking is required or the display is inactive
             else
             {
                 tokensDisplayText.text = newVal.ToString();
@@ -54,9 +54,14 @@ public class UICurrency : MonoBehaviour
 
     void Awake()
     {
-        // Subscribed in Awake with no matching unsubscribe here, so it keeps receiving changes
-        // while disabled.
+        // Subscribed in Awake and released in OnDestroy, so it keeps receiving changes while
+        // disabled.
         Inventory.Currencies.AmountChangedEvent += UpdateTokenDisplay;
+    }
+
+    void OnDestroy()
+    {
+        Inventory.Currencies.AmountChangedEvent -= UpdateTokenDisplay;
     }
 
     void OnEnable()

@@ -74,6 +74,7 @@ public class UIFreeCharacter : MonoBehaviour
                                 ManagersMaster.UIMaster.PanelManager.EnableScreen(PanelID.Unlock);
                                 ManagersMaster.UIMaster.UIUnlock.InitUnlock(true, freeCharacters[i].id, ChestSystem.ChestRarities.Epic, false, true);
                                 ManagersMaster.UIMaster.PanelManager.DisableScreen(PanelID.FreeCharacters);
+                                break;
                             }
                             else if (freeCharacters[i].adCount > numOfAdsWatched)
                             {
@@ -103,11 +104,11 @@ public class UIFreeCharacter : MonoBehaviour
     /// <param name="adIndex">Ad index.</param>
     public int GetAdCount (int adIndex)
     {
-        // Subtracts the thresholds of earlier entries; the result is clamped so it never goes
+        // Subtracts the previous entry's threshold; the result is clamped so it never goes
         // below zero.
         int count = 0;
         for (int i = 0; i < adIndex; ++i)
-            count += freeCharacters [i].adCount;
+            count = freeCharacters [i].adCount;
 
         return Mathf.Max ((numOfAdsWatched - count), 0);
     }
@@ -121,7 +122,7 @@ public class UIFreeCharacter : MonoBehaviour
     {
         int count = 0;
         for (int i = 0; i < adIndex; ++i)
-            count += freeCharacters [i].adCount;
+            count = freeCharacters [i].adCount;
 
         // E.g. adCounts 3 and 8 with index 1 gives 8 - 3 = 5.
         return freeCharacters[adIndex].adCount - count;

@@ -150,6 +150,22 @@ public class CharacterTests
     }
 
     [Fact]
+    public void AThresholdWhoseNextCharacterIsOwnedGivesOnlyItsOwnAndLaterCharactersCountFromThePreviousThreshold()
+    {
+        string prefs = GameRun.Prefs(GameRun.TutorialDone().Append(("WatchedAdsCount", 1)), ("CurrentCharacterID", "Numpty"), Owned(("Numpty", "", 0, null), ("Goof", "", 0, null)));
+        using GameRun game = new GameRun(prefs);
+        string dimwit = game.Do("frames 5", "click Map/FreeCharacter", "frames 2", "click Dimwit/Unlocked/Watch", "frames 5", "click Unlock/Open", "frames 3", "show Unlock/Reward",
+            "click Reward/Claim", "frames 3", "click Unlock/Close");
+        // Blunder's 5 ads run on from Goof's 3, which the owned Goof has reached.
+        string blunder = game.Do("click Map/FreeCharacter", "frames 2", "click Blunder/Unlocked/Watch", "frames 5", "show FreeCharacters/Blunder", "quit");
+
+        Assert.Contains("Reward/Name: Dimwit", dimwit);
+        Assert.Contains("Blunder/builtCountTxt: 1", blunder);
+        Assert.Contains("Blunder/totalCountTxt: 2", blunder);
+        NoErrors(game);
+    }
+
+    [Fact]
     public void ARoundCompletesAchievementsWhoseHeadersShowInTurnAndWhoseBadgesLeadToTheBuildingsTheyUnlock()
     {
         string queued;

@@ -119,6 +119,20 @@ public class StoreTests
     }
 
     [Fact]
+    public void AnAdButtonWhoseVideoTimesOutStillReportsTheAdsEndToItsListeners()
+    {
+        using GameRun game = new GameRun(PrefsAfterTutorial());
+        game.Do("frames 5", "click Map/MiniGames", "click UIMiniGameSelect/AeroplaneCruise", "frames 2");
+        // What a click on ScoreMultiplier calls, without the frame after it: the video goes before it shows, so it times out.
+        game.Static("StandIn.EngineHost", "SendToAll", "Watch", null);
+        game.Static("Upsight", "destroyBillboard", "ad_video");
+        string shown = game.Do("seconds 12", "click UIMiniGameStart/Play", "frames 2");
+
+        Assert.Contains("Upsight event rewarded_ads.complete scope=ad_video reward=score_multiplier quantity=1 timedOut=True", shown);
+        Assert.Equal(true, Member(Member(game.Static("ManagersMaster", "MinigameManager"), "CurrentMiniGame"), "WatchAdScoreMultiplier"));
+    }
+
+    [Fact]
     public void InterstitialsWaitForTheRepairChapterAndTheirCooldown()
     {
         using (GameRun game = new GameRun(GameRun.NewPrefsFile()))
@@ -171,5 +185,9 @@ public class StoreTests
         Assert.Contains("tokensDisplayText: 150", shown);
         Assert.Contains("Welcome to Dumbville!", shown);
         Assert.Single((System.Collections.IEnumerable)game.Static("CharacterManager", "CollectedCharactersIterator"));
+        // The display that the reset destroyed no longer listens to token changes.
+        object currencies = game.Static("Inventory", "Currencies");
+        System.Delegate listeners = (System.Delegate)currencies.GetType().GetField("AmountChangedEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(currencies);
+        Assert.DoesNotContain(listeners.GetInvocationList(), l => l.Target.Equals(null));
     }
 }
