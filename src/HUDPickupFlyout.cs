@@ -127,10 +127,7 @@ public class HUDPickupFlyout : MonoBehaviour
 				// target; at half the radius it is midway.
 				float shrinkValue = Mathf.Lerp(1.0f, shrinkEndAmount, distance / shrinkStartDistance);
 				
-				for (int i = 0; i < shrinkTargets.Length; i++) 
-				{
-					shrinkTargets[i].localScale = new Vector3(shrinkValue, shrinkValue, shrinkValue);
-				}
+				shrinkTargets[index].localScale = new Vector3(shrinkValue, shrinkValue, shrinkValue);
 			}
 			
 			pickupTrans.position = newPos;

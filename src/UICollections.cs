@@ -467,6 +467,8 @@ public class UICollections : UICharacterScroll
             // The details panel is hidden when the description text equals the title key plus
             // "_description", which is how a missing description shows.
             detailsPanel.SetActive(!(cosmeticDescription.text.CompareTo(_params.locTitle + "_description") == 0));
+        } else {
+            detailsPanel.SetActive(true);
         }
     }
 

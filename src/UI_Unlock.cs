@@ -176,7 +176,7 @@ public class UI_Unlock : MonoBehaviour {
 		}
 		else
 		{
-			InitUnlock( _params.chestRarities );
+			InitUnlock( new ChestSystem.Reward(_params.chestRarities), _params.chestRarities, _params.skipOpening, _params.disableMap );
 		}
 	}
 

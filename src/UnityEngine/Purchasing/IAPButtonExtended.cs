@@ -85,7 +85,7 @@ namespace UnityEngine.Purchasing
 				if (string.IsNullOrEmpty(productId)) {
 					Debug.LogError("IAPButton productId is empty");
 				}
-				if (!IAPManager.Instance.HasProduct(productId)) {
+				if (IAPManager.Instance != null && !IAPManager.Instance.HasProduct(productId)) {
 					Debug.LogWarning("The product catalog has no product with the ID \"" + productId + "\"");
 				}
             }
