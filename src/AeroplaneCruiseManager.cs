@@ -28,7 +28,8 @@ public class AeroplaneCruiseManager : MiniGame
 
     [SerializeField]
     Transform player;
-    Vector3 planeStartPos;
+    Vector3 planeStartPos, bunglePlaneStartPos;
+    Quaternion planeStartRot, bunglePlaneStartRot;
 
     public Transform playerArt;
 
@@ -206,19 +207,19 @@ public class AeroplaneCruiseManager : MiniGame
 
         /// <summary>
         /// Column order is id, speed, rise rotation speed, fall rotation speed, rise speed, fall
-        /// speed. float.Parse follows the current culture.
+        /// speed. Numbers are read with the invariant culture, as the CSV writes them with dots.
         /// </summary>
         public CharacterParams_AeroplaneCruise(string[] _csvData)
         {
             int arrayIndex = 0;
             this.id = _csvData[arrayIndex++];
 
-            this.speed = float.Parse(_csvData[arrayIndex++]);
-            this.riseRotationSpeed = float.Parse(_csvData[arrayIndex++]);
-            this.fallRotationSpeed = float.Parse(_csvData[arrayIndex++]);
+            this.speed = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
+            this.riseRotationSpeed = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
+            this.fallRotationSpeed = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
 
-            this.riseSpeed = float.Parse(_csvData[arrayIndex++]);
-            this.fallSpeed = float.Parse(_csvData[arrayIndex++]);
+            this.riseSpeed = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
+            this.fallSpeed = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
         }
     }
 
@@ -265,8 +266,11 @@ public class AeroplaneCruiseManager : MiniGame
 
         planeFlash = player.GetComponent<CharacterFlash>();
         rotationAnimator = player.GetComponent<Animator>();
-        // Recorded once so InitGame can undo any physics drift from a crash.
-        planeStartPos = currentPlaneArt.planeRigidbody.transform.localPosition;
+        // Recorded once for each plane so InitGame can undo any physics drift from a crash.
+        planeStartPos = defaultPlaneArt.planeRigidbody.transform.localPosition;
+        planeStartRot = defaultPlaneArt.planeRigidbody.transform.localRotation;
+        bunglePlaneStartPos = bunglePlaneArt.planeRigidbody.transform.localPosition;
+        bunglePlaneStartRot = bunglePlaneArt.planeRigidbody.transform.localRotation;
     }
 
     void AddActiveKit(Kit kit)
@@ -288,9 +292,11 @@ public class AeroplaneCruiseManager : MiniGame
     protected override void InitGame()
     {
         // The plane body may have been made non-kinematic by a crash; it is frozen and returned to
-        // its start before the round is rebuilt.
+        // its own start before the round is rebuilt.
+        bool isBunglePlane = currentPlaneArt == bunglePlaneArt;
         currentPlaneArt.planeRigidbody.isKinematic = true;
-        currentPlaneArt.planeRigidbody.transform.localPosition = planeStartPos;
+        currentPlaneArt.planeRigidbody.transform.localPosition = isBunglePlane ? bunglePlaneStartPos : planeStartPos;
+        currentPlaneArt.planeRigidbody.transform.localRotation = isBunglePlane ? bunglePlaneStartRot : planeStartRot;
 
         base.InitGame();
 
@@ -603,7 +609,7 @@ public class AeroplaneCruiseManager : MiniGame
         // the constructor.
         for (int i = 1; i < linesInCSV.Length; i++)
         {
-            if (string.IsNullOrEmpty(linesInCSV[i])) { continue; }
+            if (string.IsNullOrEmpty(linesInCSV[i].TrimEnd('\r'))) { continue; }
 
             string[] splitLineData = linesInCSV[i].TrimEnd('\r').Split(',');
 
@@ -1426,6 +1432,13 @@ public class AeroplaneCruiseManager : MiniGame
                 deathImpactHandler.PlayDefaultImpact();
 
                 break;
+        }
+
+        // A later death, such as the falling plane touching something else, first returns the
+        // previous explosion to the pool.
+        if (explosionPFX != null)
+        {
+            ManagersMaster.PFXManager.RecyclePFX(explosionPFX);
         }
 
         ManagersMaster.PFXManager.GetPFX("Pyramid_CrateSmash_PFX", out explosionPFX);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -64,6 +65,25 @@ public class MiniGameTests
         shown = bungle.Do(toStart.Concat(new[] { "show UIMiniGameStart", "click UIMiniGameStart/Play", "seconds 20", "show EOR" }).ToArray());
         Assert.Contains("beanName: Bungle", shown);
         Assert.InRange(GameRun.Number(shown, "EOR/Score"), 128, 145);
+    }
+
+    [Fact]
+    public void OnADeviceThatWritesDecimalsWithACommaThePlaneTableReadsAsWrittenAndTheFlightScoresAlike()
+    {
+        // Numpty's speed is written 6.0 in the table.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using GameRun game = new GameRun(TutorialDone());
+            game.Do(toStart);
+            string shown = game.Do("click UIMiniGameStart/Play", "seconds 15", "show EOR");
+            Assert.InRange(GameRun.Number(shown, "EOR/Score"), 100, 120);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
