@@ -294,17 +294,24 @@ public class KitManager : MonoBehaviour
         _kit.DeSpawn();
 
         // Moves the kit from spawned to unspawned for its difficulty; start and debug kits are in
-        // neither list, so they are only deactivated.
+        // neither list, so they are destroyed once deactivated.
+        bool isPooled = false;
         for(int i = 0; i < spawnedKits.Count; i++)
         {
             if(spawnedKits[(KitDifficulty)i].Contains(_kit))
             {
                 unspawnedKits[(KitDifficulty)i].Add(_kit);
                 spawnedKits[(KitDifficulty)i].Remove(_kit);
+                isPooled = true;
             }
         }
 
         _kit.gameObject.SetActive(false);
+
+        if (!isPooled)
+        {
+            Destroy(_kit.gameObject);
+        }
     }
 
     /// <summary>

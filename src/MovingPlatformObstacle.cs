@@ -191,8 +191,8 @@ public class MovingPlatformObstacle : Obstacle
 
         isCarryingPlayer = false;
 
-        // Leaving at the negative end while idle, or late in either trip, is a trip death; leaving
-        // at the positive end while idle is allowed.
+        // Leaving at the negative end while idle, late in the trip back or early in the trip out,
+        // is a trip death; leaving at the positive end while idle is allowed.
         switch (state)
         {
             case MovingPlatformState.IdleNegative:
@@ -208,7 +208,7 @@ public class MovingPlatformObstacle : Obstacle
                 break;
 
             case MovingPlatformState.MovingPositive:
-                if (timeInState / traversalTime > edgeForgiveness)
+                if (timeInState / traversalTime < edgeForgiveness)
                     miniGame.PlayerShouldDie(PyramidRunMiniGame.PyramidRunDeathType.TripDeath);
                 break;
         }

@@ -63,7 +63,10 @@ public class ObstaclePoolManager : MonoBehaviour
             }
 
             // add a new recycle stack
-            obstaclePools.Add(obstaclePrefabs[i].type, new RecycleStack());
+            if (!obstaclePools.ContainsKey(obstaclePrefabs[i].type))
+            {
+                obstaclePools.Add(obstaclePrefabs[i].type, new RecycleStack());
+            }
 
             for (int j = 0; j < startingObstacleCount; j++)
             {

@@ -10,8 +10,9 @@ public class PFXAutoRecycle : MonoBehaviour {
 	}
 
 	void Update () {
-		// A paused system also reports not emitting, so pause is excluded before recycling.
-		if (!pfx.isEmitting && !pfx.isPaused) {
+		// Recycled once no particle is left alive, so those still fading after emission ends
+		// finish first; a paused system is excluded before recycling.
+		if (!pfx.IsAlive() && !pfx.isPaused) {
 		
 			ManagersMaster.PFXManager.RecyclePFX(pfx);
 

@@ -192,6 +192,8 @@ public class PyramidRunMiniGame : MiniGame
         UIGenericPause.instance.gameObject.SetActive(true);
 
         playerArt.gameObject.SetActive(true);
+        // A fire death hides the shadow along with the art.
+        shadow.gameObject.SetActive(true);
         if(splitMesh)
         {
             splitMesh.SetActive(false);
@@ -398,8 +400,8 @@ public class PyramidRunMiniGame : MiniGame
         // makes Dictionary.Add throw.
         for (int i = 1; i < data.Length; i++)
         {
-            if (string.IsNullOrEmpty(data[i]))
-                continue; // Skip blank lines
+            if (string.IsNullOrEmpty(data[i].TrimEnd('\r')))
+                continue; // Skip blank lines, with Windows line endings too
 
             // A trailing carriage return is removed so that files with Windows line endings still
             // parse their last column.
@@ -421,11 +423,11 @@ public class PyramidRunMiniGame : MiniGame
             string data         = _csvData[0];
             id                  = data;
             data                = _csvData[1];
-            // float.Parse uses the current culture, so the decimal separator depends on the device
-            // locale. A malformed number throws.
-            speed               = float.Parse(data);
+            // Numbers are read with the invariant culture, as the CSV writes them with dots,
+            // whatever the device locale. A malformed number throws.
+            speed               = UnityUtil.ParseFloat(data);
             data                = _csvData[2];
-            jumpHeight          = float.Parse(data);
+            jumpHeight          = UnityUtil.ParseFloat(data);
         }
     }
     
@@ -558,7 +560,8 @@ public class PyramidRunMiniGame : MiniGame
     {
         float timeZooming = 0.0f;
         float timeScalePerc = 0.0f;
-        while(timeZooming < 2f)
+        // The zoom ends with the round, so the end-of-round screen keeps the normal time scale.
+        while(timeZooming < 2f && state != MiniGameStates.EOR)
         {
             // Unscaled time is used so that the slow motion set on the next lines does not slow
             // the zoom itself.
@@ -643,6 +646,8 @@ public class PyramidRunMiniGame : MiniGame
 
                 if(hits.Length > 0)
                 {
+                    // Hits are taken nearest first, and the first ground hit ends the fall.
+                    System.Array.Sort(hits, (_a, _b) => _a.distance.CompareTo(_b.distance));
                     for(int i = 0; i < hits.Length; ++i)
                     {
                         // This is the layer test: it checks whether the hit collider's layer bit
@@ -654,6 +659,7 @@ public class PyramidRunMiniGame : MiniGame
                             // of the move is discarded.
                             newPos.y = player.position.y + (dir.y * hits[i].distance);
                             Land(newPos.y);
+                            break;
                         }
                     }
                 }

@@ -80,6 +80,8 @@ public class PyramidRunSnake : MonoBehaviour
             lerpStartPos = boneToMove.transform.localPosition;
             lerpStartRot = boneToMove.transform.localRotation;
 
+            // Each leap is timed from its own start, also after a ResetSnake.
+            timeAttacking = 0f;
             isAttacking = true;
             meshToTurnOff.SetActive(false);
             // The animator is disabled so it does not overwrite the bone pose driven from Update.

@@ -80,6 +80,19 @@ namespace UnityEngine
             get { return false; }
         }
 
+        /// <summary>No particles are made here, so a system is alive while it or, with children, one of them emits.</summary>
+        public bool IsAlive(bool withChildren = true)
+        {
+            foreach (ParticleSystem system in Systems(withChildren))
+            {
+                if (system.isEmitting)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void Play(bool withChildren = true)
         {
             foreach (ParticleSystem system in Systems(withChildren))
