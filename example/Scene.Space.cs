@@ -7,8 +7,8 @@ using UnityEngine;
 
 public static partial class Scene
 {
-    /// <summary>Far below the maps, so that nothing of the town lies in the game's boxes; x and z stay 0, since obstacles test the
-    /// screen with z negated and the UFO's blast-off sets a local x from a world one.</summary>
+    /// <summary>Far below the maps, so that nothing of the town lies in the game's boxes; z stays 0, since obstacles test the
+    /// screen with z negated.</summary>
     static readonly Vector3 spaceOrigin = new Vector3(0f, -5000f, 0f);
 
     /// <summary>Each kit is this tall; kits stack upward from the start kit.</summary>

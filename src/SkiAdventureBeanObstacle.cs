@@ -89,7 +89,10 @@ public class SkiAdventureBeanObstacle : Obstacle
     /// </summary>
     public void OnHit()
     {
-        shadow.SetActive(false);
+        if (shadow)
+        {
+            shadow.SetActive(false);
+        }
 
         if (ragdoll)
         {

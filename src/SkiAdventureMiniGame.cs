@@ -406,7 +406,7 @@ public class SkiAdventureMiniGame : MiniGame
 		// Row 0 is the header. Blank lines are skipped. A duplicate id throws in Add.
 		for (int i = 1; i < rows.Length; i++)
 		{
-			if (string.IsNullOrEmpty(rows[i]))
+			if (string.IsNullOrEmpty(rows[i].TrimEnd('\r')))
 				continue;
 
 			// Check to see if the data has a newline on the end of it (normal csv) or NOT (web sheet csv)
@@ -748,8 +748,8 @@ public class SkiAdventureMiniGame : MiniGame
 					scoreFromGates += lastScoreFromGates;
 					// Gate score is pushed at once so the HUD and currency show the gain before
 					// the next UpdateScore recomputes the same total from distance.
-					Inventory.Currencies.Set(Inventory.CurrencyTypes.CurrentScore, currentScore + scoreFromGates);
-					ManagersMaster.UIMaster.HUDManager.SetScore(currentScore + scoreFromGates);
+					Inventory.Currencies.Set(Inventory.CurrencyTypes.CurrentScore, currentScore + lastScoreFromGates);
+					ManagersMaster.UIMaster.HUDManager.SetScore(currentScore + lastScoreFromGates);
 
 					GameObject scorePopup = scorePopupRecycleStack.RetrieveOrCreate(scorePopupPrefab, true);
 					scorePopup.transform.SetParent(worldCanvas);
@@ -1020,8 +1020,8 @@ public class SkiAdventureMiniGame : MiniGame
 				{
 					bloodPFX.transform.position = rayInfo.point - new Vector3(0, rayInfo.point.y, 0);
 					bloodPFX.Play(true);
-					AudioController.Play("Ski_Death_Generic");
 				}
+				AudioController.Play("Ski_Death_Generic");
 			}break;
 			
 			case DeathType.Pond:

@@ -204,7 +204,7 @@ public class SpaceDriftMiniGame : MiniGame
 		rightRotation = Quaternion.Euler(rightRotationEuler);
 		
 		screenHeight = Screen.height;
-		screenTopBound = new Vector3(0f, screenHeight * topScreenBoundsPercentage, 0f);
+		screenTopBound = new Vector3(0f, topScreenBoundsPercentage, 0f);
 		lineRenderer.SetPosition(0, cachedArrowTailTransform.position);
 		lineRenderer.SetPosition(1, cachedArrowHeadTransform.position);
 		
@@ -245,7 +245,7 @@ public class SpaceDriftMiniGame : MiniGame
 		{
 			// Blank lines, such as a trailing newline at the end of the file, are skipped. TrimEnd
 			// removes the '\r' left by CRLF line endings.
-			if(string.IsNullOrEmpty(csvLines[i])) continue;
+			if(string.IsNullOrEmpty(csvLines[i].TrimEnd('\r'))) continue;
 			string[] values = csvLines[i].TrimEnd('\r').Split(',');
 			CharacterParams_SpaceDrift spaceDriftParams = new CharacterParams_SpaceDrift(values);
 			// When an id appears twice, the first row is kept and later ones are logged and
@@ -297,7 +297,7 @@ public class SpaceDriftMiniGame : MiniGame
 	string cachedCharacterID = string.Empty;
 	void InitializeCharacterValues()
 	{	
-		cachedCharacterID = CharacterManager.CurrentCharacterID;
+		cachedCharacterID = string.IsNullOrEmpty(characterToUse) ? CharacterManager.CurrentCharacterID : characterToUse;
 		spaceDriftCharacterParams = GetSpaceDriftParams(cachedCharacterID);
 		startingPlayerScale = cachedPlayerTransform.localScale;
 		spaceDriftCharacterArt = characterArtGameObject.GetComponent<SpaceDriftCharacterArt>();
@@ -308,7 +308,7 @@ public class SpaceDriftMiniGame : MiniGame
 		
 		animator = spaceDriftCharacterArt.animator;
 		
-		helmet.Init(spaceDriftCharacterArt.helmetLocator, CharacterManager.CurrentCharacterID == "Bungle");
+		helmet.Init(spaceDriftCharacterArt.helmetLocator, cachedCharacterID == "Bungle");
 		// CSV values win unless overrideCSVValues is set. spaceDriftCharacterParams is null when
 		// the character id has no row in the CSV.
 		if(!overrideCSVValues)
@@ -992,7 +992,7 @@ public class SpaceDriftMiniGame : MiniGame
 		{
 			artContainer.localRotation = rightRotation;
 		}
-		else if(artContainer.localRotation != forwardRotation)
+		else if(Mathf.Abs(xDir) <= 0.1 && artContainer.localRotation != forwardRotation)
 		{
 			artContainer.localRotation = forwardRotation;
 		}
@@ -1066,7 +1066,7 @@ public class SpaceDriftMiniGame : MiniGame
 				{
 					blackHoleObstacle.OnReset();
 				}
-				else if(_other.CompareTag("UFO") && currentCharacterState == CharacterState.Controllable)
+				else if(_other.CompareTag("UFO") && currentCharacterState == CharacterState.Controllable && !godMode)
 				{
 					ufoObstacle.SetUpdateState(UFOObstacle.UpdateState.Idle);
 				}
@@ -1119,7 +1119,7 @@ public class SpaceDriftMiniGame : MiniGame
 						remainingSafeImpacts--;
 						PlaySafeImpactPFX(artContainer.position);
 					}
-					else if(currentCharacterState != CharacterState.Abducting)
+					else if(currentCharacterState != CharacterState.Abducting && !godMode)
 					{
 						playerRigibody.isKinematic = true;
 						startAbductionPosition = cachedPlayerTransform.position;

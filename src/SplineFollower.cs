@@ -57,6 +57,10 @@ public class SplineFollower : MonoBehaviour {
 			return;
 		}
 
+		if (!FollowSpline) {
+			return;
+		}
+
 		transform.position = FollowSpline.GetPositionOnSpline(SplinePosition);
 		myTrans.rotation = Quaternion.LookRotation(FollowSpline.GetTangentToSpline(SplinePosition), FollowSpline.GetNormalToSpline(SplinePosition));
 	}

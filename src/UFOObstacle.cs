@@ -110,10 +110,10 @@ public class UFOObstacle : Obstacle
                     break;
                 }
 
-                this.cachedPosition = CachedTransform.localPosition;
+                this.cachedPosition = CachedTransform.position;
                 this.evaluatedValue = this.blastOffCurve.Evaluate(this.traversalTimeTracker);
                 this.cachedPosition.x = this.startPosition.x + this.evaluatedValue;
-                CachedTransform.localPosition = this.cachedPosition;
+                CachedTransform.position = this.cachedPosition;
 
                 break;
             case UpdateState.Abducting:

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -71,5 +73,19 @@ public class SpaceDriftTests
         Assert.Equal(0, game.Static("SpaceDriftMiniGame", "HelmetsRescued"));
 
         Assert.Contains("EOR active", game.Do("seconds 20", "show EOR"));
+    }
+
+    [Fact]
+    public void ACharacterTableSavedWithWindowsLineEndsAndABlankLineLoadsWhenTheDebugMenuResetsTheGame()
+    {
+        using GameRun game = Play();
+        // The shipped table with CRLF line ends and a blank line at its end, where the scene reload reads it.
+        string csv = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Design/CSV/Characters/CharacterParams_SpaceDrift.csv")).Replace("\n", "\r\n") + "\r\n";
+        Type textAsset = game.Static("ManagersMaster", "MinigameManager").GetType().BaseType.Assembly.GetType("UnityEngine.TextAsset");
+        game.Static("StandIn.EngineHost", "RegisterPrefab", "Design/CSV/Characters/CharacterParams_SpaceDrift", Activator.CreateInstance(textAsset, csv));
+
+        string shown = game.Do("click DebugMenu/Toggle", "click DebugMenu/Panel/Reset", "frames 5", "show Popups/Default_FTUE/Title");
+        Assert.Contains("Welcome to Dumbville!", shown);
+        Assert.Empty((System.Collections.IList)game.Static("StandIn.EngineHost", "Errors"));
     }
 }
