@@ -14,20 +14,20 @@ public class CharacterParams_SpaceDrift
 
 	/// <summary>
 	/// Column order is id, mass, drag, initial force to apply, max force to apply, max velocity,
-	/// helmet removed allowance. float.Parse follows the current culture.
+	/// helmet removed allowance. Numbers are read in the invariant culture.
 	/// </summary>
 	public CharacterParams_SpaceDrift(string[] _csvData)
 	{
 		int arrayIndex = 0;
 		id = _csvData[arrayIndex++];
 
-		mass = float.Parse(_csvData[arrayIndex++]);
-		drag = float.Parse(_csvData[arrayIndex++]);
+		mass = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
+		drag = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
 
-		initialForceToApply = float.Parse(_csvData[arrayIndex++]);
-		maxForceToApply = float.Parse(_csvData[arrayIndex++]);
-		maxVelocity = float.Parse(_csvData[arrayIndex++]);
+		initialForceToApply = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
+		maxForceToApply = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
+		maxVelocity = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
 
-		helmetRemovedAllowance = float.Parse(_csvData[arrayIndex++]);
+		helmetRemovedAllowance = UnityUtil.ParseFloat(_csvData[arrayIndex++]);
 	}
 }

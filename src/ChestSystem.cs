@@ -267,29 +267,29 @@ public class ChestSystem {
 
         /// <summary>
         /// Expects at least seven columns: chest rarity as an integer, then six weights. A short
-        /// row throws, and float.Parse uses the current culture.
+        /// row throws, and numbers are read in the invariant culture.
         /// </summary>
         public ChestRewardParams(string[] _csvData) {
             string str = _csvData[(int)CSVFields.ChestRarity];
             chestRarity = (ChestRarities)int.Parse(str);
 
             str = _csvData[(int)CSVFields.CommonItemRarity];
-            commonItemRarity = float.Parse(str);
+            commonItemRarity = UnityUtil.ParseFloat(str);
 
             str = _csvData[(int)CSVFields.RareItemRarity];
-            rareItemRarity = float.Parse(str);
+            rareItemRarity = UnityUtil.ParseFloat(str);
 
             str = _csvData[(int)CSVFields.EpicItemRarity];
-            epicItemRarity = float.Parse(str);
+            epicItemRarity = UnityUtil.ParseFloat(str);
 
             str = _csvData[(int)CSVFields.CommonCharacterRarity];
-            commonCharacterRarity = float.Parse(str);
+            commonCharacterRarity = UnityUtil.ParseFloat(str);
 
             str = _csvData[(int)CSVFields.RareCharacterRarity];
-            rareCharacterRarity = float.Parse(str);
+            rareCharacterRarity = UnityUtil.ParseFloat(str);
 
             str = _csvData[(int)CSVFields.EpicCharacterRarity];
-            epicCharacterRarity = float.Parse(str);
+            epicCharacterRarity = UnityUtil.ParseFloat(str);
 
             NormalizeProbabilities();
         }

@@ -12,8 +12,8 @@ public class SkiAdventureMiniGame : MiniGame
 		public float turningSpeed;
 
 		/// <summary>
-		/// The columns must be in this order: id, speed, turning speed. float.Parse throws on text
-		/// that is not a number or if a column is missing.
+		/// The columns must be in this order: id, speed, turning speed, read in the invariant culture.
+		/// The parse throws on text that is not a number or if a column is missing.
 		/// </summary>
 		public CharacterParams_SkiAdventure(string[] _csvData)
 		{
@@ -21,9 +21,9 @@ public class SkiAdventureMiniGame : MiniGame
 			string data = _csvData[i];
 			id = data;
 			data = _csvData[++i];
-			speed = (float.Parse(data));
+			speed = (UnityUtil.ParseFloat(data));
 			data = _csvData[++i];
-			turningSpeed = (float.Parse(data));
+			turningSpeed = (UnityUtil.ParseFloat(data));
 		}
 	}
 
