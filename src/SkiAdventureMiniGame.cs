@@ -435,6 +435,9 @@ public class SkiAdventureMiniGame : MiniGame
 
 		rotateObject.rotation = defaultRotation;
 		player.position = playerStartPos;
+		// The camera is brought back with the player: it followed the last run's death sideways, and
+		// the first bounds check of the next run reads it before HandleCamera moves it.
+		HandleCamera();
 		TrailRenderer[] trails = rotateObject.GetComponentsInChildren<TrailRenderer>(true);
 		for(int i = 0; i < trails.Length; ++i)
 		{

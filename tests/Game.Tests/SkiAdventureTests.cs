@@ -52,6 +52,19 @@ public class SkiAdventureTests
     }
 
     [Fact]
+    public void ARetryAfterADeathAtTheSideOfTheScreenRunsTheSameTrackAgain()
+    {
+        using GameRun game = StartSki();
+        // With no tap the skier runs to the side and falls there; the camera follows the fall.
+        string first = game.Do("seconds 25", "show EOR");
+        game.Do("click EOR/Retry", "frames 25");
+        string again = game.Do("seconds 25", "show EOR");
+
+        Assert.Contains("EOR/Score: 29", first);
+        Assert.Contains("EOR/Score: 29", again);
+    }
+
+    [Fact]
     public void GatesPayInCombosAndAMissShowsMissAndStartsTheComboAgain()
     {
         using GameRun game = StartSki();
