@@ -356,12 +356,12 @@ public class PyramidRunMiniGame : MiniGame
         }
         
         // Every playable character needs a row in the CSV, or this lookup throws.
-        CharacterParams_PyramidRun characterData = PyramidRunMiniGame.characterData[CharacterManager.CurrentCharacterID];
+        CharacterParams_PyramidRun characterParams = PyramidRunMiniGame.characterData[CharacterManager.CurrentCharacterID];
 
-        animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Characters/AnimationControllers/" + characterData.id + "/AC_" + characterData.id + "_Pyramid");
+        animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Characters/AnimationControllers/" + characterParams.id + "/AC_" + characterParams.id + "_Pyramid");
 
-        speed = characterData.speed;
-        jumpHeight = characterData.jumpHeight;
+        speed = characterParams.speed;
+        jumpHeight = characterParams.jumpHeight;
     }
     
     public override void HandleGameplayPerks()
@@ -1001,7 +1001,7 @@ public class PyramidRunMiniGame : MiniGame
         // The score is the distance along x times scoreMultiplier, truncated toward zero. For
         // example, x = 12.7 with a multiplier of 10 gives 127. The HUD and currency are only
         // pushed when this integer changes.
-        int newScore = (int)(player.position.x * (float)scoreMultiplier);
+        int newScore = (int)(player.position.x * scoreMultiplier);
         
         if(currentScore != newScore)
         {
@@ -1041,7 +1041,7 @@ public class PyramidRunMiniGame : MiniGame
                     if(_other.attachedRigidbody)
                     {
                         Obstacle obstacle = _other.attachedRigidbody.GetComponent<Obstacle>();
-                        ObstacleType screenShakeType = obstacle.type;
+                        ObstacleType obstacleType = obstacle.type;
                         // A collider listed in otherDeathTypeColliders overrides the obstacle's
                         // own type, so one obstacle can hold several kinds of trap. The first
                         // matching entry wins.
@@ -1049,7 +1049,7 @@ public class PyramidRunMiniGame : MiniGame
                         {
                             if(obstacle.otherDeathTypeColliders[i].collider == _other)
                             {
-                                screenShakeType = obstacle.otherDeathTypeColliders[i].type;
+                                obstacleType = obstacle.otherDeathTypeColliders[i].type;
                                 break;
                             }
                         }
@@ -1063,7 +1063,7 @@ public class PyramidRunMiniGame : MiniGame
                         
                         obstacle.OnPlayerKill.Invoke();
                         
-                        switch(screenShakeType)
+                        switch(obstacleType)
                         {
                             case ObstacleType.Pyramid_Crate:
                             case ObstacleType.Pyramid_Obstacle_CrateMED:
@@ -1598,9 +1598,8 @@ public class PyramidRunMiniGame : MiniGame
             case PyramidRunDeathType.Explosion:
                 PlayBloodPFX();
                 animator.SetTrigger("Land");
-                // The literal 5 equals (int)PyramidRunDeathType.TripDeath, so the explosion plays
-                // the same animation as a trip.
-                animator.SetInteger("DeathType", 5);
+                // The explosion plays the same animation as a trip.
+                animator.SetInteger("DeathType", (int)PyramidRunDeathType.TripDeath);
                 animator.SetTrigger("Death");
                 StartCoroutine(ZoomIn());
                 ManagersMaster.UIMaster.ScreenFlash.StartFlash(Color.white, 0.2f);
