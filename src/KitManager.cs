@@ -377,8 +377,7 @@ public class KitManager : MonoBehaviour
 
     public GameObject GetPickup()
     {
-        GameObject coinGO = tokenRecycleStack.RetrieveOrCreate(coinPrefab, true); //Needs to be enabled to recycle correctly
-        return coinGO;
+        return tokenRecycleStack.RetrieveOrCreate(coinPrefab, true); //Needs to be enabled to recycle correctly
     }
 
     public void RecyclePickup(GameObject _pickup)

@@ -420,14 +420,11 @@ public class PyramidRunMiniGame : MiniGame
         
         public CharacterParams_PyramidRun(string[] _csvData)
         {
-            string data         = _csvData[0];
-            id                  = data;
-            data                = _csvData[1];
+            id                  = _csvData[0];
             // Numbers are read with the invariant culture, as the CSV writes them with dots,
             // whatever the device locale. A malformed number throws.
-            speed               = UnityUtil.ParseFloat(data);
-            data                = _csvData[2];
-            jumpHeight          = UnityUtil.ParseFloat(data);
+            speed               = UnityUtil.ParseFloat(_csvData[1]);
+            jumpHeight          = UnityUtil.ParseFloat(_csvData[2]);
         }
     }
     
