@@ -732,21 +732,21 @@ public class AeroplaneCruiseManager : MiniGame
             }
         }
 
-        // Despite the name this is the vertical gap between target and camera, used below as a
+        // The vertical gap between target and camera, used below as a
         // follow speed.
-        float timeToCam = Mathf.Abs(camPos.y - camera.position.y);
+        float distanceToCam = Mathf.Abs(camPos.y - camera.position.y);
 
         // Within cameraOffset.y of the target the camera holds still, giving a dead zone so it
         // does not creep on small climbs.
-        if (timeToCam < cameraOffset.y)
+        if (distanceToCam < cameraOffset.y)
         {
             // Stops movement speed being calculated on as small amount when cmaera is directly on top of plane
-            timeToCam = 0f;
+            distanceToCam = 0f;
         }
 
         // Follow speed grows with how far the gap exceeds the dead zone, and the target height
         // never exceeds cameraHeightCap.
-        currentCamYPos = Mathf.MoveTowards(currentCamYPos, Mathf.Clamp(camPos.y, float.NegativeInfinity, cameraHeightCap.position.y), (Mathf.Max(0f, timeToCam - cameraOffset.y)) * cameraFollowSpeedMult * Time.deltaTime);
+        currentCamYPos = Mathf.MoveTowards(currentCamYPos, Mathf.Clamp(camPos.y, float.NegativeInfinity, cameraHeightCap.position.y), (Mathf.Max(0f, distanceToCam - cameraOffset.y)) * cameraFollowSpeedMult * Time.deltaTime);
 
         if (currentState != AeroplaneCruisePlayerState.RagdollDeath && currentState != AeroplaneCruisePlayerState.Dead)
         {
@@ -1021,16 +1021,16 @@ public class AeroplaneCruiseManager : MiniGame
                 float targetRotation = Mathf.Lerp(-fallRotCap, riseRotCap, rotationNormal);
 
                 // Move towards the target rotation at the speed between the rotation rate of falling and rising
-                float targetSpeed = Mathf.MoveTowards(currentRotation, targetRotation, Mathf.LerpUnclamped(0f, Mathf.Max(fallRotSpeed, riseRotSpeed), rotationNormal) * Time.deltaTime);
+                float nextRotation = Mathf.MoveTowards(currentRotation, targetRotation, Mathf.LerpUnclamped(0f, Mathf.Max(fallRotSpeed, riseRotSpeed), rotationNormal) * Time.deltaTime);
 
                 // Depending on the direction being moved, clamp to only the direction of the old values
                 if (windZoneForce.y > 0f)
                 {
-                    currentRotation = Mathf.Max(currentRotation, targetSpeed);
+                    currentRotation = Mathf.Max(currentRotation, nextRotation);
                 }
                 else if (windZoneForce.y < 0f)
                 {
-                    currentRotation = Mathf.Min(currentRotation, targetSpeed);
+                    currentRotation = Mathf.Min(currentRotation, nextRotation);
                 }
             }
 
