@@ -19,7 +19,7 @@ public class KitReachedNotifier : MonoBehaviour
     private void OnTriggerEnter(Collider _other)
     {
         // Layer 8 is taken as the player layer; objects on any other layer are ignored.
-        if (_other.gameObject.layer == 8)
+        if (_other.gameObject.layer == (int)Layer.Player)
         {
             parentKit.NotifyPlayerReachedKit();
         }
@@ -27,7 +27,7 @@ public class KitReachedNotifier : MonoBehaviour
 
     private void OnCollisionEnter(Collision _other)
     {
-        if (_other.gameObject.layer == 8)
+        if (_other.gameObject.layer == (int)Layer.Player)
         {
             parentKit.NotifyPlayerReachedKit();
         }

@@ -155,7 +155,7 @@ public class MovingPlatformObstacle : Obstacle
     private void OnTriggerEnter(Collider other)
     {
         // Only layer 8 counts as the player here.
-        if (other.gameObject.layer != 8)
+        if (other.gameObject.layer != (int)Layer.Player)
             return;
 
         isCarryingPlayer = true;
@@ -186,7 +186,7 @@ public class MovingPlatformObstacle : Obstacle
 
     private void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.layer != 8)
+        if (other.gameObject.layer != (int)Layer.Player)
             return;
 
         isCarryingPlayer = false;

@@ -25,7 +25,7 @@ public class ObstacleTrigger : MonoBehaviour
     {
         if (!hasTriggered)
         {
-            if (other.gameObject.layer == 8 || other.gameObject.layer == 15)
+            if (other.gameObject.layer == (int)Layer.Player || other.gameObject.layer == 15)
             {
                 onTrigger.Invoke();
                 hasTriggered = true;
@@ -37,7 +37,7 @@ public class ObstacleTrigger : MonoBehaviour
     {
         if (hasTriggered)
         {
-            if (other.gameObject.layer == 8 || other.gameObject.layer == 15)
+            if (other.gameObject.layer == (int)Layer.Player || other.gameObject.layer == 15)
             {
                 onTriggerExit.Invoke();
             }

@@ -8,7 +8,7 @@ using UnityEngine;
 public class RaycastDownAndPlaceObject : MonoBehaviour
 {
 	[SerializeField] private Transform objectToMove;
-	[SerializeField] private LayerMask  rayCastMask = 1 << 13;
+	[SerializeField] private LayerMask  rayCastMask = 1 << (int)Layer.Ground;
 	[Tooltip("Don't user only place once on AeroplaneCruise, the ground isn't static.")]
 	[SerializeField] private bool      onlyPlaceOnce;
 
