@@ -22,7 +22,7 @@ public class RagdollCollider : MonoBehaviour
             return;
         }
 
-        if (collision.collider.gameObject.layer == 13 && miniGame)
+        if (collision.collider.gameObject.layer == (int)Layer.Ground && miniGame)
         {
             // Only the first contact point is passed on.
             miniGame.RagdollLanded(isSplitMesh, collision.contacts[0].point);
