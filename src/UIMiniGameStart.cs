@@ -163,17 +163,17 @@ public class UIMiniGameStart : UICharacterScroll
 
         //If the character stats are out of date (e.g. when we removed extra deaths from hospitalised characters) then
         //characters can get stuck in a loop of hopsitalisation. This check gets the character out of that loop.
-        bool flag = !stats.CheckHospitalisation();
+        bool canPlay = !stats.CheckHospitalisation();
         // A hospitalised result with no hospital-list entry is treated as stale: deaths reset to
         // zero and play is allowed.
-        if (!flag && !ManagersMaster.UIMaster.UIHospital.CharacterInHospitalList(stats.id))
+        if (!canPlay && !ManagersMaster.UIMaster.UIHospital.CharacterInHospitalList(stats.id))
         {
             stats.numberOfDeaths = 0;
-            flag = true;
+            canPlay = true;
         }
 
-        playButton.SetActive(flag);
-        disabledPlayButton.SetActive(!flag);
+        playButton.SetActive(canPlay);
+        disabledPlayButton.SetActive(!canPlay);
 
         // Hospitalised characters get no ad multiplier button.
         scoreMultiplierButton.gameObject.SetActive(!stats.Hospitalized);
