@@ -154,7 +154,7 @@ public class UIEOR : MonoBehaviour
         // Removes the character from the last showing before spawning the current one.
         characterContainer.ClearChildObjects();
         string path = "Characters/Prefabs/" + CharacterManager.CurrentCharacterID + "/" + CharacterManager.CurrentCharacterParams.prefab;
-        GameObject copy = (GameObject)Instantiate(GameObjectManager.GetPrefab(path), characterContainer, false);
+        GameObject copy = Instantiate(GameObjectManager.GetPrefab(path), characterContainer, false);
 
         CharacterLocators locators = copy.GetComponent<CharacterLocators>();
         if (locators)
