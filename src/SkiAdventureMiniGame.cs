@@ -151,8 +151,7 @@ public class SkiAdventureMiniGame : MiniGame
 	{
 		get
 		{
-			Vector3 pos = player.position;
-			return cam.WorldToViewportPoint(pos);
+			return cam.WorldToViewportPoint(player.position);
 		}
 	}
 
