@@ -296,9 +296,9 @@ public abstract class MapItem : MonoBehaviour {
                     break;
                 // Demolished items on a locked map show their character with the locked material.
                 case MapItemState.Demolished:
-                    GameObject obj = CharacterManager.CreateCharacter(Info.characterId, characterContainer);
+                    GameObject character = CharacterManager.CreateCharacter(Info.characterId, characterContainer);
                     if (!ManagersMaster.WorldSpaceMaster.MapManager.IsMapUnlocked(parentMap.mapType)) {
-                        CharacterMapMaterialHandler[] charMatHandlers = obj.GetComponentsInChildren<CharacterMapMaterialHandler>(true);
+                        CharacterMapMaterialHandler[] charMatHandlers = character.GetComponentsInChildren<CharacterMapMaterialHandler>(true);
                         for (int i = 0; i < charMatHandlers.Length; i++) {
                             if (charMatHandlers[i] != null) {
                                 charMatHandlers[i].SetLocked();
