@@ -81,11 +81,11 @@ public class PerkManager : MonoBehaviour
 			{
 				// Assumes the equipped costume is present in allOwnedItems. The indexer throws if
 				// it is not.
-				var o = CosmeticSystem.allOwnedItems[costumeId].Params;
+				var costumeParams = CosmeticSystem.allOwnedItems[costumeId].Params;
 
-				if (o.perkType == _type)
+				if (costumeParams.perkType == _type)
 				{
-					perkAmount += o.perkAmount;
+					perkAmount += costumeParams.perkAmount;
 				}
 			}
 		}
