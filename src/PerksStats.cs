@@ -26,10 +26,10 @@ public class PerksStats
 			{
 				string[] splits = line.Split(',');
 
-                PerksStat track = new PerksStat(splits);
-                stats.Add(track);
+                PerksStat stat = new PerksStat(splits);
+                stats.Add(stat);
                 // A second row with the same perk type makes Add throw.
-                statsById.Add(track.PerkType, track);
+                statsById.Add(stat.PerkType, stat);
 			}
 		}
 
