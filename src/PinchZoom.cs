@@ -240,9 +240,9 @@ public class PinchZoom : MonoBehaviour
             // Maps the field of view to 0..1 with 1 fully zoomed in, for example minZoom 12,
             // maxZoom 30, fov 21 gives 0.5. It runs only when the field of view changed since the
             // last frame.
-            float maxVal = 1f - (this.childCamera.fieldOfView - this.minZoom) / (this.maxZoom - this.minZoom);
-            zoomRot.x = zoomRotationX.Evaluate(maxVal);
-            zoomRot.y = zoomRotationY.Evaluate(maxVal);
+            float zoomFraction = 1f - (this.childCamera.fieldOfView - this.minZoom) / (this.maxZoom - this.minZoom);
+            zoomRot.x = zoomRotationX.Evaluate(zoomFraction);
+            zoomRot.y = zoomRotationY.Evaluate(zoomFraction);
             this.MyTrans.localEulerAngles = zoomRot;
             fieldOfViewTracker = this.childCamera.fieldOfView;
         }
@@ -485,10 +485,10 @@ public class PinchZoom : MonoBehaviour
                 {
                     return;
                 }
-                Vector2 newOldTouchMidPos = (touchPositions[0] + touchPositions[1]) * 0.5f;
-                Vector2 midTouchDelta = oldTouchMidPos - newOldTouchMidPos;
+                Vector2 newTouchMidPos = (touchPositions[0] + touchPositions[1]) * 0.5f;
+                Vector2 midTouchDelta = oldTouchMidPos - newTouchMidPos;
                 this.Pan(midTouchDelta);
-                this.oldTouchMidPos = newOldTouchMidPos;
+                this.oldTouchMidPos = newTouchMidPos;
                 // The ratio is greater than 1 when fingers close, which widens the field of view
                 // (zooms out). For example, 200 px to 100 px doubles it before clamping.
                 float touchDelta = oldTouchDistance / newTouchDistance;
