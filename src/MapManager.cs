@@ -329,9 +329,9 @@ public class MapManager : MonoBehaviour
 		
 		while (count < mapPrefabs.Length)
 		{
-			GameObject prefab = Instantiate(mapPrefabs[count].gameObject, mapContainer, false) as GameObject;
+			GameObject mapObject = Instantiate(mapPrefabs[count].gameObject, mapContainer, false);
 			
-			Map map = prefab.GetComponent<Map>();
+			Map map = mapObject.GetComponent<Map>();
 			
 			mapList.Add(map);
 			
