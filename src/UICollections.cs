@@ -399,11 +399,11 @@ public class UICollections : UICharacterScroll
     public void SelectItem(string _cosmeticID)
     {
         // Check if the cosmetic is unlocked or is the default
-        bool characterUnlocked = string.IsNullOrEmpty(_cosmeticID) || CosmeticSystem.IsCosmeticUnlocked(_cosmeticID);
+        bool cosmeticUnlocked = string.IsNullOrEmpty(_cosmeticID) || CosmeticSystem.IsCosmeticUnlocked(_cosmeticID);
         CosmeticSystem.CosmeticItemParams cosmeticItemParams = CosmeticSystem.GetCosmeticItemParams(_cosmeticID);
 
         // Show the locked cosmetic message if appropriate
-        lockedCosmeticBtn.SetActive(!characterUnlocked);
+        lockedCosmeticBtn.SetActive(!cosmeticUnlocked);
 
         // Character is owned, warn before replacing an extra lives cosmetic and track cosmeticID to replace if the popup is confirmed
         if (selectedCharacterStats != null)
@@ -411,7 +411,7 @@ public class UICollections : UICharacterScroll
             footerNote.gameObject.SetActive(false);
             // Leaving a costume with the ExtraLives perk asks for confirmation first; the choice
             // is held in lastSelectedCosmeticId and applied only by LivesPopupConfirm.
-            if (characterUnlocked && !string.IsNullOrEmpty(selectedCharacterStats.currentCostumeID))
+            if (cosmeticUnlocked && !string.IsNullOrEmpty(selectedCharacterStats.currentCostumeID))
             {
                 PerkTypes? cosmeticPerkType = CosmeticSystem.GetCosmeticItemParams(selectedCharacterStats.currentCostumeID).perkType;
                 if (cosmeticPerkType.HasValue && cosmeticPerkType.Value == PerkTypes.ExtraLives && _cosmeticID != selectedCharacterStats.currentCostumeID)
@@ -424,7 +424,7 @@ public class UICollections : UICharacterScroll
             }
 
             // If the cosmetic is unlocked and there's nothing to warn the player about, set it
-            if (characterUnlocked)
+            if (cosmeticUnlocked)
             {
                 // Locked cosmetics are previewed on the model but never saved as the current
                 // costume.
