@@ -295,7 +295,7 @@ public class UICollections : UICharacterScroll
         List<UICollectionsItem> tempItems = new List<UICollectionsItem>();
         for (int i = 0; i < initialCosmeticItemSpawnCount; i++)
         {
-            GameObject cosmeticGO = (GameObject)UnityEngine.Object.Instantiate(cosmeticItemPrefab, cosmeticItemsContainer, false);
+            GameObject cosmeticGO = UnityEngine.Object.Instantiate(cosmeticItemPrefab, cosmeticItemsContainer, false);
             tempItems.Add(cosmeticGO.GetComponent<UICollectionsItem>());
         }
 
