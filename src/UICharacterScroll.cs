@@ -59,10 +59,10 @@ public abstract class UICharacterScroll : MonoBehaviour
         // the last index.
         int size = n + 2;
         float containerWidth = this.containerWidth * size;
-        float containerIndex = containerWidth / size;
-        containerWidth = containerIndex * n;
+        float containerStep = containerWidth / size;
+        containerWidth = containerStep * n;
 
-        scrollSnap.Init(containerWidth, containerIndex, n - 1, SetDisplayInfo);
+        scrollSnap.Init(containerWidth, containerStep, n - 1, SetDisplayInfo);
         scrollSnap.SetScrollPos(_scrollPos);
     }
 
