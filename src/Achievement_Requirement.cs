@@ -74,10 +74,10 @@ public class Achievement_Requirement : Achievement
 
     public override void ReadSaveData(string _serializedData)
     {
-        AchievementRequirementSaveData scoreSaveData = JsonUtility.FromJson<AchievementRequirementSaveData>(_serializedData);
-        ReadSaveData(scoreSaveData);
+        AchievementRequirementSaveData requirementSaveData = JsonUtility.FromJson<AchievementRequirementSaveData>(_serializedData);
+        ReadSaveData(requirementSaveData);
 
-        savedCount = scoreSaveData.savedCount;
+        savedCount = requirementSaveData.savedCount;
     }
 
     /// <summary>
