@@ -161,8 +161,6 @@ public static class Config
 
 	public static string Dump()
 	{
-		string dump = string.Empty;
-		dump = "Dump is not supported here";
-		return dump;
+		return "Dump is not supported here";
 	}
 }

@@ -58,8 +58,6 @@ public class UserAttributes
 
 	public string ToString()
 	{
-		string output = string.Empty;
-		output = "No attributes found";
-		return output;
+		return "No attributes found";
 	}
 }
