@@ -54,7 +54,7 @@ namespace StandIn
             Errors.Clear();
             OpenedUrls.Clear();
             Time.s_Time = Time.s_Unscaled = Time.s_Fixed = 0d;
-            Time.m_DeltaTime = Time.unscaledDeltaTime = 0f;
+            Time.s_DeltaTime = Time.unscaledDeltaTime = 0f;
             Time.frameCount = 0;
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
@@ -72,8 +72,8 @@ namespace StandIn
             DestroyDue();
             Time.frameCount++;
             Time.unscaledDeltaTime = FrameTime;
-            Time.m_DeltaTime = FrameTime * Time.timeScale;
-            Time.s_Time += Time.m_DeltaTime;
+            Time.s_DeltaTime = FrameTime * Time.timeScale;
+            Time.s_Time += Time.s_DeltaTime;
             Time.s_Unscaled += FrameTime;
             Input.NextFrame();
 
@@ -153,7 +153,7 @@ namespace StandIn
             while (passed < s - FrameTime * 1e-3)
             {
                 Step();
-                passed += Time.timeScale > 0f ? Time.m_DeltaTime : FrameTime;
+                passed += Time.timeScale > 0f ? Time.s_DeltaTime : FrameTime;
             }
         }
 

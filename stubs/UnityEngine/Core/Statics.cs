@@ -8,11 +8,11 @@ namespace UnityEngine
     public class Time
     {
         internal static double s_Time, s_Unscaled, s_Fixed;
-        internal static float m_DeltaTime;
+        internal static float s_DeltaTime;
         internal static bool s_InFixedStep;
 
         /// <summary>Inside FixedUpdate the fixed step, as in Unity.</summary>
-        public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : m_DeltaTime; } }
+        public static float deltaTime { get { return s_InFixedStep ? fixedDeltaTime : s_DeltaTime; } }
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
